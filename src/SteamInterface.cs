@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SteamInterface : MonoBehaviour
+{
+	/// <summary>
+	/// Called with the unlock index whenever an unlock is earned.
+	/// </summary>
+	public static void UnlockAchievement(int achievement)
+	{
+	}
+}

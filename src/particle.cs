@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class particle : MonoBehaviour
+{
+	private void Awake()
+	{
+		// Checked once on Awake; later option changes do not reactivate it.
+		if (!optionsMenu.particles)
+		{
+			base.gameObject.SetActive(false);
+		}
+	}
+}

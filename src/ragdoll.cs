@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ragdoll : MonoBehaviour
+{
+	public Rigidbody rootBody;
+}
