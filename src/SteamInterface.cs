@@ -1,4 +1,5 @@
 using UnityEngine;
+using Steamworks;
 
 public class SteamInterface : MonoBehaviour
 {
@@ -7,5 +8,10 @@ public class SteamInterface : MonoBehaviour
 	/// </summary>
 	public static void UnlockAchievement(int achievement)
 	{
+		if (SteamManager.Initialized)
+		{
+			SteamUserStats.SetAchievement(achievement.ToString());
+			SteamUserStats.StoreStats();
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Steamworks;
 
 
 /// <summary>
@@ -7,4 +8,22 @@ using UnityEngine;
 [DisallowMultipleComponent]
 public class SteamManager : MonoBehaviour
 {
+	/// <summary>
+	/// Whether the Steam API started; achievements are only reported while it has.
+	/// </summary>
+	public static bool Initialized;
+
+	void Awake()
+	{
+		Initialized = SteamAPI.Init();
+	}
+
+	void OnDestroy()
+	{
+		if (Initialized)
+		{
+			SteamAPI.Shutdown();
+			Initialized = false;
+		}
+	}
 }

@@ -12,7 +12,7 @@ public class followBone : MonoBehaviour {
     public void setBone(Transform bone)
     {
         target = bone;
-        offset = target.position - transform.position;
+        offset = target.InverseTransformVector(transform.position - target.position);
         rotOffset = Quaternion.Inverse(target.rotation) * transform.rotation;
     }
 
