@@ -129,6 +129,10 @@ public static class Commands
             Scrollbar s => "scroll " + s.value.ToString("0.00", Inv),
             TextMesh t => $"text \"{t.text}\"",
             TextMeshPro t => $"text \"{t.text}\"",
+            AudioSource a => a.isPlaying ? $"playing \"{a.clip.name}\"" : null,
+            Renderer r => r.sharedMaterial ? "material " + r.sharedMaterial.name : null,
+            Light l => l.enabled ? "light on" : "light off",
+            Camera cam => "fov " + cam.fieldOfView.ToString(Inv),
             _ => null
         }).Where(s => s != null).ToList();
         var button = g.GetComponent<Selectable>();

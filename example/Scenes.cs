@@ -99,7 +99,9 @@ public static class Scenes
         Add<SteamManager>(fader);
         Img("Blackness", fader.transform);
         Label("Tip", fader.transform);
-        Label("Text", Img("Unlock", fader.transform).transform);
+        var unlock = Img("Unlock", fader.transform);
+        unlock.color = Color.clear;
+        Label("Text", unlock.transform).color = Color.clear;
         return Engine.MakePrefab(fader);
     }
 
@@ -148,13 +150,15 @@ public static class Scenes
         Label("Main Pause Screen", pause, "PAUSED");
         Options("Options", pause, new AudioMixer());
         var stats = Obj("Stats", pause).transform;
-        foreach (var n in new[] { "CLEARED", "TIME", "MELEE ONLY", "GUNS ONLY" }) { var row = Obj(n, stats).transform; Label("Text", row, n); Img("Snowflake", row); }
+        foreach (var n in new[] { "CLEARED", "TIME", "MELEE ONLY", "GUNS ONLY" }) { var row = Obj(n, stats).transform; Label("Text", row, n).color = Color.white * 0.5f; Img("Snowflake", row).color = Color.white * 0.5f; }
         var over = Obj("Game Over Popup", canvas).transform;
-        Add<fade>(Img("Fade", over, 1).gameObject, f => f.fadeIn = true);
+        var shade = Img("Fade", over);
+        shade.color = Color.clear;
+        Add<fade>(shade.gameObject, f => f.fadeIn = true);
         Label("Kills", over);
         Obj("Loading Popup", canvas);
         var complete = Obj("Level Complete", canvas).transform;
-        foreach (var n in new[] { "Cleared", "Time", "Melee", "Guns" }) { var row = Obj(n, complete).transform; Label("Text", row, n.ToUpper()); Add<Animation>(Img("Snowflake", row).gameObject); }
+        foreach (var n in new[] { "Cleared", "Time", "Melee", "Guns" }) { var row = Obj(n, complete).transform; Label("Text", row, n.ToUpper()); var flake = Img("Snowflake", row); flake.color = Color.clear; Add<Animation>(flake.gameObject); }
         Img("Overlay", complete, 0);
         Add<popup>(Img("Card", complete).gameObject, p => p.cards = new[] { new Sprite { name = "Card 1" }, new Sprite { name = "Card 2" } });
         Label("Timer", canvas);

@@ -207,30 +207,24 @@ namespace UnityEngine
             }
         }
 
+        // OnDisable runs for the whole tree, then OnDestroy, and only then is anything gone.
         static void DestroyNow(Object o)
         {
             if (o.destroyed) return;
-            if (o is GameObject g)
+            var parts = o is GameObject g ? Walk(g).SelectMany(d => d.components).ToList() : o is Transform ? new List<Component>() : new List<Component> { (Component)o };
+            foreach (var mb in parts.OfType<MonoBehaviour>().Where(m => m.live)) { mb.live = false; Call(mb, "OnDisable"); }
+            foreach (var mb in parts.OfType<MonoBehaviour>().Where(m => m.awoken)) Call(mb, "OnDestroy");
+            foreach (var c in parts)
             {
-                foreach (var d in Walk(g).Reverse().ToList())
-                {
-                    foreach (var c in d.components.ToList()) DestroyComponent(c);
-                    d.destroyed = true;
-                }
-                if (g.transform.parent is null) roots.Remove(g); else g.transform.parent.children.Remove(g.transform);
+                c.destroyed = true;
+                foreach (var co in coroutines) if (co.owner == (object)c) co.done = true;
             }
-            else if (o is Component c && !(c is Transform)) { DestroyComponent(c); c.gameObject.components.Remove(c); }
-        }
-
-        static void DestroyComponent(Component c)
-        {
-            if (c is MonoBehaviour mb)
+            if (o is GameObject root)
             {
-                if (mb.live) { mb.live = false; Call(mb, "OnDisable"); }
-                if (mb.awoken) Call(mb, "OnDestroy");
-                foreach (var co in coroutines) if (co.owner == (object)mb) co.done = true;
+                foreach (var d in Walk(root).ToList()) d.destroyed = true;
+                if (root.transform.parent is null) roots.Remove(root); else root.transform.parent.children.Remove(root.transform);
             }
-            c.destroyed = true;
+            else if (o is Component c && !(c is Transform)) c.gameObject.components.Remove(c);
         }
     }
 
