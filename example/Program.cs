@@ -56,11 +56,18 @@ public static class Commands
         for (int i = (int)Math.Round(seconds * 60); i > 0 && !Engine.quit; i--) Engine.Step();
     }
 
+    /// <summary>A slash path from a root; NAME#N takes the Nth of the children so named (pooled copies).</summary>
     public static GameObject Resolve(string path)
     {
-        var parts = path.Split('/', 2);
-        var root = Engine.Roots.FirstOrDefault(r => r && r.name == parts[0]) ?? throw new Exception("no object " + path);
-        return parts.Length == 1 ? root : (root.transform.Find(parts[1]) ?? throw new Exception("no object " + path)).gameObject;
+        GameObject found = null;
+        foreach (var part in path.Split('/'))
+        {
+            var name = part.Split('#')[0];
+            int nth = part.Contains('#') ? int.Parse(part.Split('#')[1]) : 1;
+            var candidates = found ? found.transform.Cast<Transform>().Select(t => t.gameObject) : Engine.Roots.Where(r => r);
+            found = candidates.Where(g => g.name == name).Skip(nth - 1).FirstOrDefault() ?? throw new Exception("no object " + path);
+        }
+        return found;
     }
 
     // call PATH COMPONENT.METHOD [ARGS] and set PATH COMPONENT.MEMBER VALUE.
@@ -132,6 +139,7 @@ public static class Commands
             AudioSource a => a.isPlaying ? $"playing \"{a.clip.name}\"" : null,
             Renderer r => r.sharedMaterial ? "material " + r.sharedMaterial.name : null,
             Light l => l.enabled ? "light on" : "light off",
+            ParticleSystem p => (p.isPlaying ? "playing, " : "") + p.particles.Length + " particles",
             Camera cam => "fov " + cam.fieldOfView.ToString(Inv),
             _ => null
         }).Where(s => s != null).ToList();

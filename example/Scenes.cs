@@ -16,6 +16,8 @@ public static class Scenes
     // Layers: 0 world, 2 ignore raycast, 8 player, 10 enemies, 11 glass, 12 pickups, 13 bodies.
     public const int World = 1 << 0, PlayerLayer = 1 << 8, Enemies = 1 << 10, Glass = 1 << 11, Bodies = 1 << 13;
     public const float ParTime = 30;
+    // The one mixer asset that the options and the in-level menu share.
+    static readonly AudioMixer Mixer = new AudioMixer();
     static readonly string[] WeaponNames = { "Pistol", "Bat", "Shotgun", "Knife", "Tommy Gun", "Silenced Pistol", "Wrench", "Katana" };
     static readonly int[] MaxAmmo = { 4, -1, 2, -1, 12, 4, -1, -1 };
     static readonly string[] Unlocks = { "3 LEVELS 4-6", "6 WRENCH", "9 LEVELS 7-9", "12 SLOWMO", "15 LEVELS 10-12", "18 MELEE ONLY",
@@ -52,12 +54,11 @@ public static class Scenes
     // Scene 0: the title menu.
     static void Title()
     {
-        var mixer = new AudioMixer();
         var canvas = Obj("Canvas").transform;
         var loading = Obj("Loading Screen", canvas, active: false);
         Add<Image>(loading);
         Add<mainMenu>(Obj("Main Menu", canvas), m => { m.faderPlayer = FaderAndMusicPlayer(); m.loadscreen = loading; });
-        Options("Options MUST START VISIBLE", canvas, mixer);
+        Options("Options MUST START VISIBLE", canvas);
 
         var select = Obj("Level Select", canvas, active: false);
         Label("Title", select.transform, "LEVEL SELECT");
@@ -106,10 +107,10 @@ public static class Scenes
     }
 
     // The options panel: a hub, then the Controls, Game, Graphics and Sound panels as children 1 to 4.
-    static void Options(string name, Transform parent, AudioMixer mixer)
+    static void Options(string name, Transform parent)
     {
         var panel = Obj(name, parent);
-        var menu = Add<optionsMenu>(panel, m => m.myMixer = mixer);
+        var menu = Add<optionsMenu>(panel, m => m.myMixer = Mixer);
         Obj("HUB", panel.transform);
         Transform Sub(string title) => Obj(title, panel.transform, active: false).transform;
         void Tick(Transform p, string n) => Add<Toggle>(Obj(n, p)).onValueChanged.AddListener(_ => menu.UpdateSettings());
@@ -148,7 +149,7 @@ public static class Scenes
         foreach (var n in new[] { "Down", "Up", "Right", "Left" }) Img(n, crosshair);
         var pause = Obj("Pause Menu", canvas).transform;
         Label("Main Pause Screen", pause, "PAUSED");
-        Options("Options", pause, new AudioMixer());
+        Options("Options", pause);
         var stats = Obj("Stats", pause).transform;
         foreach (var n in new[] { "CLEARED", "TIME", "MELEE ONLY", "GUNS ONLY" }) { var row = Obj(n, stats).transform; Label("Text", row, n).color = Color.white * 0.5f; Img("Snowflake", row).color = Color.white * 0.5f; }
         var over = Obj("Game Over Popup", canvas).transform;
@@ -158,11 +159,11 @@ public static class Scenes
         Label("Kills", over);
         Obj("Loading Popup", canvas);
         var complete = Obj("Level Complete", canvas).transform;
-        foreach (var n in new[] { "Cleared", "Time", "Melee", "Guns" }) { var row = Obj(n, complete).transform; Label("Text", row, n.ToUpper()); var flake = Img("Snowflake", row); flake.color = Color.clear; Add<Animation>(flake.gameObject); }
+        foreach (var n in new[] { "Cleared", "Time", "Melee", "Guns" }) { var row = Obj(n, complete).transform; Label("Text", row, n.ToUpper()); Add<Animation>(Img("Snowflake", row).gameObject); }
         Img("Overlay", complete, 0);
         Add<popup>(Img("Card", complete).gameObject, p => p.cards = new[] { new Sprite { name = "Card 1" }, new Sprite { name = "Card 2" } });
         Label("Timer", canvas);
-        Add<menuScript>(meta, m => { m.parTime = parTime; m.snowFlake = new Sprite { name = "Snowflake" }; m.goldSound = Clip("Gold"); m.myMixer = new AudioMixer(); });
+        Add<menuScript>(meta, m => { m.parTime = parTime; m.snowFlake = new Sprite { name = "Snowflake" }; m.goldSound = Clip("Gold"); m.myMixer = Mixer; });
     }
 
     // Scenes 1 to 21: one level layout.
@@ -218,6 +219,7 @@ public static class Scenes
         }
         Add<combineChildren>(walls);
         Add<followBone>(Obj("Santa Hat", null, V(0, 2.3f, 30)));
+        Add<ReliableTrigger>(Obj("Door Sensor", null, V(0, 1, 36)), t => { t.halfExtents = V(1, 1, 1); t.hitLayers = PlayerLayer; t.continuousCheck = true; });
     }
 
     static void Player()
@@ -245,7 +247,8 @@ public static class Scenes
     {
         var enemy = Obj(name, null, position, layer: 10);
         enemy.transform.rotation = Quaternion.LookRotation(Vector3.back);
-        Add<Rigidbody>(enemy);
+        // Held at floor height, where Unity's floor would hold them.
+        Add<Rigidbody>(enemy, b => b.constraints = RigidbodyConstraints.FreezePositionY);
         Box(enemy, dog ? V(1, 1, 1.5f) : V(1, 2, 1), dog ? V(0, 0.5f, 0) : V(0, 1, 0));
         Add<Animator>(enemy); Source(enemy); Add<Seeker>(enemy);
         Add<SkinnedMeshRenderer>(Obj("Body", enemy.transform));

@@ -31,6 +31,7 @@ public abstract class GameTest
         SteamUserStats.ResetAllStats(true);
         UnityEngine.Random.InitState(7);
         Commands.Out = output;
+        Console.SetOut(output);
         Scenes.Register();
         Engine.LoadScene(0);
     }
@@ -57,6 +58,9 @@ public abstract class GameTest
     /// <summary>Skips the splash and goes into a level from level select, as a player would.</summary>
     protected void StartLevel(int level) =>
         Run("press Space", "wait 0.5", "call Canvas/Main Menu mainMenu.GoLevelSelect", "wait 0.1", $"call Canvas/Level Select levelSelect.LoadLevel {level}", "wait 1");
+
+    protected void Kill(string enemy) => Run($"call {enemy} healthMessenger.takeDamage true 0,0,1");
+    protected static int Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
 
     protected const string Options = "Canvas/Options MUST START VISIBLE";
     protected const string Fader = "_LEVEL FADER AND MUSIC PLAYER_(Clone)";

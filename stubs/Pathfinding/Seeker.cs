@@ -15,11 +15,13 @@ namespace Pathfinding
 
     public class Seeker : MonoBehaviour
     {
+        Path current;
         public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback)
         {
-            var p = new Path { vectorPath = new List<Vector3> { start, end } };
-            callback?.Invoke(p);
-            return p;
+            current = new Path { vectorPath = new List<Vector3> { start, end } };
+            callback?.Invoke(current);
+            return current;
         }
+        public Path GetCurrentPath() => current;
     }
 }

@@ -45,6 +45,7 @@ namespace UnityEngine
     }
 
     public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+    [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8 }
 
     public class Rigidbody : Component
     {
@@ -52,6 +53,7 @@ namespace UnityEngine
         public float mass = 1;
         public bool isKinematic;
         public RigidbodyInterpolation interpolation;
+        public RigidbodyConstraints constraints;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public void AddForce(Vector3 force) { velocity += force / mass * Time.fixedDeltaTime; }
         public void AddTorque(Vector3 torque) { angularVelocity += torque / mass * Time.fixedDeltaTime; }
@@ -211,7 +213,9 @@ namespace UnityEngine
             foreach (var b in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToList())
             {
                 if (b.isKinematic) continue;
-                b.transform.position += b.velocity * dt;
+                var move = b.velocity * dt;
+                for (int axis = 0; axis < 3; axis++) if (((int)b.constraints & (2 << axis)) != 0) move[axis] = 0;
+                b.transform.position += move;
                 if (b.angularVelocity.sqrMagnitude > 0)
                     b.transform.rotation = Quaternion.AngleAxis(b.angularVelocity.magnitude * dt * Mathf.Rad2Deg, b.angularVelocity) * b.transform.rotation;
             }
