@@ -59,6 +59,11 @@ public abstract class GameTest
     protected void StartLevel(int level) =>
         Run("press Space", "wait 0.5", "call Canvas/Main Menu mainMenu.GoLevelSelect", "wait 0.1", $"call Canvas/Level Select levelSelect.LoadLevel {level}", "wait 1");
 
+    /// <summary>Changes one option on the title's options panel and closes it, which saves.</summary>
+    protected void ChangeOption(string panel, string member, string value) =>
+        Run("press Space", "wait 0.5", "call Canvas/Main Menu mainMenu.GoOptions", $"call {Options} optionsMenu.Go{panel}",
+            $"set {Options}/{panel}/{member} {value}", $"call {Options} optionsMenu.Back", $"call {Options} optionsMenu.Back");
+
     protected void Kill(string enemy) => Run($"call {enemy} healthMessenger.takeDamage true 0,0,1");
     protected static int Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
 

@@ -95,7 +95,7 @@ public class LevelTests : GameTest
     public void VictoryAwardsOnlyTheBadgesThatWereEarned(string how, bool complete, bool time, bool melee, bool guns)
     {
         Start();
-        if (how == "cheat") Run("wait 0.1", $"set {Options}/Game/Game Speed Dropdown.value 1");
+        if (how == "cheat") ChangeOption("Game", "Game Speed Dropdown.value", "1");
         StartLevel(1);
         if (how == "slow") Run("wait 31");
         if (how == "bullet") Run("call Pool Master/Pool_PlayerBullets objectPooler.Spawn 0,1,30");
@@ -251,7 +251,7 @@ public class LevelTests : GameTest
     public void EnemyAndSpawnedWeaponsFollowProgressAndTheWeaponCheat(int snowflakes, int cheat, int[] gunner, int[] melee)
     {
         StartWith(snowflakes);
-        Run("wait 0.1", $"set {Options}/Game/Weapon Mode Dropdown.value {cheat}");
+        ChangeOption("Game", "Weapon Mode Dropdown.value", cheat.ToString());
         StartLevel(1);
         Assert.Contains(Get<coreAI>("Suitman").weapon, gunner);
         Assert.Contains(Get<coreAI>("Melee Suitman").weapon, melee);

@@ -215,21 +215,25 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void EachUnlockShowsItsNoticeAndAchievementOnceAndDeleteSaveResetsAll()
+    public void EachUnlockShowsItsNoticeAndReportsItsAchievementOnceAndDeleteSaveResetsAll()
     {
-        StartWith(5);
+        Start();
         StartLevel(1);
-        snowflakeManager.FlakeData[1].time = true;
-        snowflakeManager.SaveSnowflakeData();
-        Assert.Equal("NEW WEAPON!\nWRENCH", Get<Text>(Fader + "/Unlock/Text").text);
-        Assert.True(SteamUserStats.GetAchievement("0", out bool first) && first);
-        Assert.True(SteamUserStats.GetAchievement("1", out bool second) && second);
-        Assert.True(SteamUserStats.GetAchievement("2", out bool third) && !third);
-        Get<Text>(Fader + "/Unlock/Text").text = "";
+        Run("set Player Transform.position 0,0,40", "call Suitman healthMessenger.takeDamage true 0,0,1", "call Dog healthMessenger.takeDamage true 0,0,1",
+            "call Melee Suitman healthMessenger.takeDamage true 0,0,1", "wait 0.5");
+        Assert.Equal("LEVELS UNLOCKED!\n4, 5, 6", Get<Text>(Fader + "/Unlock/Text").text);
+        Assert.True(Get<Image>(Fader + "/Unlock").color.a > 1);
+        Assert.True(SteamUserStats.GetAchievement("0", out bool levels) && levels);
+        Assert.True(SteamUserStats.GetAchievement("1", out bool wrench) && !wrench);
+
         SteamUserStats.ResetAllStats(true);
-        snowflakeManager.SaveSnowflakeData();
-        Assert.Equal("", Get<Text>(Fader + "/Unlock/Text").text);
-        Assert.True(SteamUserStats.GetAchievement("0", out bool again) && !again);
+        Run("wait 5");
+        Assert.Equal(2, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        Run("set Player Transform.position 0,0,40", "call Suitman healthMessenger.takeDamage true 0,0,1", "call Dog healthMessenger.takeDamage true 0,0,1",
+            "call Melee Suitman healthMessenger.takeDamage true 0,0,1", "wait 0.5");
+        Assert.Equal("NEW WEAPON!\nWRENCH", Get<Text>(Fader + "/Unlock/Text").text);
+        Assert.True(SteamUserStats.GetAchievement("1", out wrench) && wrench);
+        Assert.True(SteamUserStats.GetAchievement("0", out levels) && !levels);
 
         snowflakeManager.ResetAll();
         Assert.Equal(0, snowflakeManager.totalSnowflakes);

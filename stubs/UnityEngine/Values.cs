@@ -109,6 +109,7 @@ namespace UnityEngine
             { float s = (float)Math.Sqrt(1 + m22 - m00 - m11) * 2; return new Quaternion((m02 + m20) / s, (m12 + m21) / s, s / 4, (m10 - m01) / s); }
         }
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+        public static float Angle(Quaternion a, Quaternion b) => (float)(Math.Acos(Math.Min(1, Math.Abs(Dot(a.Fixed(), b.Fixed())))) * 2 * Mathf.Rad2Deg);
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
             a = a.Fixed(); b = b.Fixed(); t = Mathf.Clamp01(t);
