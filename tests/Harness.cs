@@ -13,9 +13,10 @@ using Xunit;
 /// Each test starts the game as the start program does, in a fresh world with the game's statics
 /// as a new process has them, and in its own working folder.
 /// </summary>
-public abstract class GameTest
+public abstract class GameTest : IDisposable
 {
     static Dictionary<FieldInfo, object> initialStatics;
+    readonly List<string> folders = new List<string>();
     readonly StringWriter output = new StringWriter();
 
     /// <summary>Starts the game; `prepareFolder` may first write its files into the new working folder.</summary>
@@ -25,7 +26,8 @@ public abstract class GameTest
             .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             .Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => Copy(f.GetValue(null)));
         foreach (var pair in initialStatics) pair.Key.SetValue(null, Copy(pair.Value));
-        Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("game").FullName);
+        folders.Add(Directory.CreateTempSubdirectory("game").FullName);
+        Directory.SetCurrentDirectory(folders.Last());
         prepareFolder?.Invoke(Directory.GetCurrentDirectory());
         Engine.Reset();
         SteamUserStats.ResetAllStats(true);
@@ -34,6 +36,12 @@ public abstract class GameTest
         Console.SetOut(output);
         Scenes.Register();
         Engine.LoadScene(0);
+    }
+
+    public void Dispose()
+    {
+        Directory.SetCurrentDirectory(Path.GetTempPath());
+        foreach (var folder in folders) Directory.Delete(folder, true);
     }
 
     static object Copy(object value) => value is Array a ? a.Clone() : value;

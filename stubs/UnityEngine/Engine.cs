@@ -211,7 +211,7 @@ namespace UnityEngine
         static void DestroyNow(Object o)
         {
             if (o.destroyed) return;
-            var parts = o is GameObject g ? Walk(g).SelectMany(d => d.components).ToList() : o is Transform ? new List<Component>() : new List<Component> { (Component)o };
+            var parts = o is GameObject g ? Walk(g).SelectMany(d => d.components).ToList() : new List<Component> { (Component)o };
             foreach (var mb in parts.OfType<MonoBehaviour>().Where(m => m.live)) { mb.live = false; Call(mb, "OnDisable"); }
             foreach (var mb in parts.OfType<MonoBehaviour>().Where(m => m.awoken)) Call(mb, "OnDestroy");
             foreach (var c in parts)
