@@ -342,6 +342,9 @@ public class LevelTests : GameTest
         Run("wait 1");
         Assert.Equal(0.8f, Find(Held).transform.localPosition.z, 3);
         Assert.False(Get<menuScript>("_Meta").gunsOnly);
+        var pickup = Find("Pool Master").GetComponentsInChildren<grabbableWeapon>().First(w => w.transform.position.x == 2).GetComponent<Rigidbody>();
+        Run("set Player Transform.position 1.8,-1.3,0.9", "wait 0.05");
+        Assert.True(pickup.velocity.z > 1);
 
         Start();
         StartLevel(1);
