@@ -37,7 +37,6 @@ namespace UnityEngine
         public void SetBool(string name, bool v) { parameters[name] = v; }
         public void SetTrigger(string name) { parameters[name] = true; }
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
     }
 
     public class Animation : Behaviour
@@ -59,7 +58,7 @@ namespace UnityEngine
         {
             public Vector3 position, rotation3D;
             public float startSize;
-            public Color32 startColor;
+            public Color startColor;
         }
         public bool isPlaying { get; private set; }
         public Particle[] particles = new Particle[0];
@@ -68,12 +67,6 @@ namespace UnityEngine
         public void SetParticles(Particle[] ps, int size) { particles = ps.Take(size).ToArray(); }
         /// <summary>No particle flies here, so no particle ever collides.</summary>
         public int GetCollisionEvents(GameObject other, List<ParticleCollisionEvent> events) => 0;
-    }
-
-    public struct Color32
-    {
-        public byte r, g, b, a;
-        public static implicit operator Color32(Color c) => new Color32 { r = (byte)(Mathf.Clamp01(c.r) * 255), g = (byte)(Mathf.Clamp01(c.g) * 255), b = (byte)(Mathf.Clamp01(c.b) * 255), a = (byte)(Mathf.Clamp01(c.a) * 255) };
     }
 
     public class Mesh : Object

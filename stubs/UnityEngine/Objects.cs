@@ -141,13 +141,6 @@ namespace UnityEngine
             Engine.Refresh(this);
             return c;
         }
-        public Component AddComponent(Type t)
-        {
-            var c = Attach((Component)Activator.CreateInstance(t, true));
-            Engine.FillNulls(c);
-            Engine.Refresh(this);
-            return c;
-        }
 
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
         public Component GetComponent(Type t) => components.FirstOrDefault(c => !c.destroyed && t.IsInstanceOfType(c));
@@ -187,7 +180,6 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(method, value, options);
         public override string ToString() => $"{name} ({GetType().Name})";
     }
 

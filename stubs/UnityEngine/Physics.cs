@@ -54,7 +54,6 @@ namespace UnityEngine
         public bool isKinematic;
         public RigidbodyInterpolation interpolation;
         public RigidbodyConstraints constraints;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
         public void AddForce(Vector3 force) { velocity += force / mass * Time.fixedDeltaTime; }
         public void AddTorque(Vector3 torque) { angularVelocity += torque / mass * Time.fixedDeltaTime; }
         public void AddForceAtPosition(Vector3 force, Vector3 point)
@@ -86,7 +85,6 @@ namespace UnityEngine
     public class Collision
     {
         public GameObject gameObject { get; internal set; }
-        public Collider collider { get; internal set; }
         public Vector3 relativeVelocity { get; internal set; }
     }
 
@@ -241,8 +239,8 @@ namespace UnityEngine
                 else if (!was)
                 {
                     Vector3 va = a.attachedRigidbody ? a.attachedRigidbody.velocity : Vector3.zero, vc = c.attachedRigidbody ? c.attachedRigidbody.velocity : Vector3.zero;
-                    Send(a, "OnCollisionEnter", new Collision { gameObject = c.gameObject, collider = c, relativeVelocity = vc - va });
-                    Send(c, "OnCollisionEnter", new Collision { gameObject = a.gameObject, collider = a, relativeVelocity = va - vc });
+                    Send(a, "OnCollisionEnter", new Collision { gameObject = c.gameObject, relativeVelocity = vc - va });
+                    Send(c, "OnCollisionEnter", new Collision { gameObject = a.gameObject, relativeVelocity = va - vc });
                 }
             }
             foreach (var (a, c) in touching)
