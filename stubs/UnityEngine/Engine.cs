@@ -65,7 +65,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    foreach (var c in coroutines) if (c.owner == (object)mb) c.done = true;
+                    mb.StopAllCoroutines();
                     if (mb.live) { mb.live = false; Call(mb, "OnDisable"); }
                 }
                 if (g.activeInHierarchy != active) return;
@@ -148,7 +148,6 @@ namespace UnityEngine
             Time.time += scaled;
             Time.timeSinceLevelLoad = Time.time - Time.levelStart;
             Time.deltaTime = scaled;
-            StartNew();
             Each(LiveBehaviours(), "Update");
             RunCoroutines(false);
             Each(LiveBehaviours(), "LateUpdate");
@@ -182,28 +181,28 @@ namespace UnityEngine
         /// <summary>Destroys what was marked this frame, then loads a scene that was asked for.</summary>
         static void FinishFrame()
         {
-            while (toDestroy.Count > 0)
-            {
-                var list = toDestroy.ToList(); toDestroy.Clear();
-                foreach (var o in list) DestroyNow(o);
-            }
+            DestroyMarked();
             if (sceneToLoad is int index)
             {
                 sceneToLoad = null;
                 foreach (var r in roots.ToList()) if (!r.keptOnLoad) DestroyNow(r);
                 suspended++;
-                int before = roots.Count;
                 sceneBuilders[index]();
                 suspended--;
                 SceneManager.active = new Scene { buildIndex = index };
                 Time.levelStart = Time.time; Time.timeSinceLevelLoad = 0;
                 foreach (var r in roots.ToList()) Refresh(r);
                 SceneManager.RaiseLoaded();
-                while (toDestroy.Count > 0)
-                {
-                    var list = toDestroy.ToList(); toDestroy.Clear();
-                    foreach (var o in list) DestroyNow(o);
-                }
+                DestroyMarked();
+            }
+        }
+
+        static void DestroyMarked()
+        {
+            while (toDestroy.Count > 0)
+            {
+                var list = toDestroy.ToList(); toDestroy.Clear();
+                foreach (var o in list) DestroyNow(o);
             }
         }
 
@@ -217,7 +216,7 @@ namespace UnityEngine
             foreach (var c in parts)
             {
                 c.destroyed = true;
-                foreach (var co in coroutines) if (co.owner == (object)c) co.done = true;
+                (c as MonoBehaviour)?.StopAllCoroutines();
             }
             if (o is GameObject root)
             {
