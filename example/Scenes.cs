@@ -27,6 +27,8 @@ public static class Scenes
     /// <summary>Registers the builders by build index: 0 the title, 1 to 21 the levels, 22 the credits.</summary>
     public static void Register()
     {
+        // The project's Script Execution Order: the options apply the saved settings, and take Pause, before menuScript.
+        Engine.executionOrder[typeof(optionsMenu)] = -100;
         Engine.sceneBuilders.Add(Title);
         for (int i = 1; i <= 21; i++) Engine.sceneBuilders.Add(Level);
         Engine.sceneBuilders.Add(Credits);

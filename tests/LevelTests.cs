@@ -16,27 +16,27 @@ public class LevelTests : GameTest
     static string CorpseText(int n) => Find($"Pool Master/Pool_CorpseText/Corpse Text(Clone)#{n}").GetComponent<TextMeshPro>().text;
 
     [Fact]
-    public void PauseStopsTimeAndTheOptionsFromPauseReachThePlayerCamerasMixerAndCrosshair()
+    public void SavedOptionsReachTheLevelAtItsStartAndPauseInsideTheOptionsSavesAndResumes()
     {
-        Start();
+        Start(folder => File.WriteAllLines(System.IO.Path.Combine(folder, "settings.avarice"),
+            new[] { "False", "40", "40", "False", "False", "True", "True", "False", "True", "True", "75", "100", "40", "100", "False", "0", "0" }));
         StartLevel(1);
-        Run("press Pause", "wait 0.1");
-        Assert.True(Find("_Meta/Canvas/Pause Menu").activeSelf);
-        Assert.Equal(0, Time.timeScale);
-        Run("call _Meta menuScript.GoOptions", $"call {LevelOptions} optionsMenu.GoGraphics", $"set {LevelOptions}/Graphics/FOV Slider.value 100",
-            $"call {LevelOptions} optionsMenu.Back", $"call {LevelOptions} optionsMenu.GoGame", $"set {LevelOptions}/Game/Show Crosshair Toggle.isOn false");
-        Assert.Equal(100, Get<Camera>("Player/Camera Holder/Main Camera").fieldOfView);
-        Assert.Equal(0.1f, Get<controls>("Player").sensitivityX);
+        Assert.Equal(75, Get<Camera>("Player/Camera Holder/Main Camera").fieldOfView);
         Assert.False(Find("_Meta/Canvas/Crosshair").activeSelf);
-        Run($"set {LevelOptions}/Graphics/Post Effects Toggle.isOn false");
         Assert.False(Get<PostProcessingBehaviour>("Player/Camera Holder/Main Camera/Gun Camera").enabled);
-        Run($"call {LevelOptions} optionsMenu.Back", $"call {LevelOptions} optionsMenu.Back");
-        Assert.True(Find("_Meta/Canvas/Pause Menu/Main Pause Screen").activeSelf);
-        Assert.Equal("False", File.ReadAllLines("settings.avarice")[3]);
-        Run("press Pause");
+        Assert.Equal(0.16f, Get<controls>("Player").sensitivityX);
+        Run("press Pause", "wait 0.1");
+        Assert.Equal(0, Time.timeScale);
+        Run("call _Meta menuScript.GoOptions", $"call {LevelOptions} optionsMenu.GoGraphics", $"set {LevelOptions}/Graphics/FOV Slider.value 100");
+        Assert.Equal(100, Get<Camera>("Player/Camera Holder/Main Camera").fieldOfView);
+        Run($"call {LevelOptions} optionsMenu.Back", $"call {LevelOptions} optionsMenu.GoSound", $"set {LevelOptions}/Sound/Music Slider.value 10", "press Pause");
+        Assert.Equal("10", File.ReadAllLines("settings.avarice")[12]);
         Assert.False(Find("_Meta/Canvas/Pause Menu").activeSelf);
         Assert.Equal(1, Time.timeScale);
         Assert.True(Get<menuScript>("_Meta").myMixer.GetFloat("Sound Effects Volume", out float sfx) && sfx > -1);
+        Run("press Pause");
+        Assert.True(Find("_Meta/Canvas/Pause Menu/Main Pause Screen").activeSelf);
+        Assert.False(Find(LevelOptions).activeSelf);
     }
 
     [Fact]

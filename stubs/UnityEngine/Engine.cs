@@ -22,6 +22,8 @@ namespace UnityEngine
         internal static HashSet<string> held = new HashSet<string>(), down = new HashSet<string>();
         internal static int? sceneToLoad;
         public static readonly List<Action> sceneBuilders = new List<Action>();
+        /// <summary>The project's Script Execution Order: lower runs first, a type not listed runs at 0.</summary>
+        public static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
         public static readonly List<string> errors = new List<string>();
         public static bool quit;
 
@@ -29,7 +31,7 @@ namespace UnityEngine
         public static void Reset()
         {
             roots.Clear(); toDestroy.Clear(); coroutines.Clear(); held.Clear(); down.Clear(); errors.Clear();
-            sceneBuilders.Clear(); sceneToLoad = null; suspended = 0; frame = 0; fixedClock = 0; quit = false;
+            sceneBuilders.Clear(); executionOrder.Clear(); sceneToLoad = null; suspended = 0; frame = 0; fixedClock = 0; quit = false;
             Time.Reset(); SceneManager.Reset(); Physics.Reset();
         }
 
@@ -57,12 +59,7 @@ namespace UnityEngine
             foreach (var mb in g.components.OfType<MonoBehaviour>().ToList())
             {
                 if (mb.destroyed) continue;
-                if (active)
-                {
-                    if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
-                    if (!mb.destroyed && mb.ownEnabled && !mb.live && g.activeInHierarchy) { mb.live = true; Call(mb, "OnEnable"); }
-                    else if (!mb.ownEnabled && mb.live) { mb.live = false; Call(mb, "OnDisable"); }
-                }
+                if (active) Wake(mb);
                 else
                 {
                     mb.StopAllCoroutines();
@@ -72,6 +69,16 @@ namespace UnityEngine
             }
             foreach (var child in g.transform.children.ToList()) Refresh(child.gameObject);
         }
+
+        static void Wake(MonoBehaviour mb)
+        {
+            if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
+            if (!mb.destroyed && mb.ownEnabled && !mb.live && mb.gameObject.activeInHierarchy) { mb.live = true; Call(mb, "OnEnable"); }
+            else if (!mb.ownEnabled && mb.live) { mb.live = false; Call(mb, "OnDisable"); }
+        }
+
+        static List<MonoBehaviour> Ordered(IEnumerable<GameObject> objects) => objects.SelectMany(g => g.components.OfType<MonoBehaviour>())
+            .OrderBy(m => executionOrder.TryGetValue(m.GetType(), out var order) ? order : 0).ToList();
 
         // Unity's serializer never leaves a public array or string null.
         internal static void FillNulls(Component c)
@@ -113,8 +120,7 @@ namespace UnityEngine
             }
         }
 
-        internal static List<MonoBehaviour> LiveBehaviours() =>
-            AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(m => m.live).ToList();
+        internal static List<MonoBehaviour> LiveBehaviours() => Ordered(AllObjects().Where(g => g.activeInHierarchy)).Where(m => m.live).ToList();
 
         static void Each(List<MonoBehaviour> list, string message)
         {
@@ -191,7 +197,8 @@ namespace UnityEngine
                 suspended--;
                 SceneManager.active = new Scene { buildIndex = index };
                 Time.levelStart = Time.time; Time.timeSinceLevelLoad = 0;
-                foreach (var r in roots.ToList()) Refresh(r);
+                foreach (var mb in Ordered(AllObjects().Where(g => g.activeInHierarchy)))
+                    if (!mb.destroyed && mb.gameObject.activeInHierarchy) Wake(mb);
                 SceneManager.RaiseLoaded();
                 DestroyMarked();
             }
