@@ -171,7 +171,7 @@ public static class Scenes
     // Scenes 1 to 21: one level layout.
     static void Level()
     {
-        var master = Obj("Pool Master", null, V(0, -500, 0));
+        var master = Obj("Pool Master");
         Add<poolMaster>(master);
         void Pool(string name, GameObject prefab, int size, bool particles = false, int cap = -1) =>
             Add<objectPooler>(Obj(name, master.transform), p => { p.pooledObj = prefab; p.poolSize = size; p.isParticle = particles; p.maxPerFrame = cap; });
@@ -202,11 +202,11 @@ public static class Scenes
         var door = Obj("Door", null, V(8, 0, 8));
         Box(door, V(2, 3, 0.3f), V(0, 1.5f, 0), true);
         Add<Rigidbody>(door); Add<HingeJoint>(door); Source(door, Clip("Creak"));
-        foreach (var n in new[] { "Intact", "Broken Forward", "Broken Back" }) Obj(n, door.transform, active: n == "Intact");
+        Broken(door, "Intact", "Broken Forward", "Broken Back");
         Add<dieOnTriggerEnter>(door); Add<doorSound>(door);
         var glass = Obj("Glass", null, V(-8, 1, 8), layer: 11);
         Box(glass, V(2, 2, 0.1f), default, true);
-        foreach (var n in new[] { "Pane", "Shards Forward", "Shards Back" }) Obj(n, glass.transform, active: n == "Pane");
+        Broken(glass, "Pane", "Shards Forward", "Shards Back");
         Add<dieOnTriggerEnter>(glass);
 
         Lamp("Lamp", V(0, 3, 4), true); Lamp("Broken Lamp", V(4, 3, 4), false); Lamp("Far Lamp", V(0, 3, 45), true);
@@ -219,9 +219,22 @@ public static class Scenes
             Add<MeshFilter>(wall, f => f.sharedMesh = Cube()); Add<MeshRenderer>(wall); Box(wall, Vector3.one);
             wall.transform.localScale = s;
         }
+        Add<MeshRenderer>(walls, r => r.sharedMaterial = new Material("Wall"));
         Add<combineChildren>(walls);
         Add<followBone>(Obj("Santa Hat", null, V(0, 2.3f, 30)));
         Add<ReliableTrigger>(Obj("Door Sensor", null, V(0, 1, 36)), t => { t.halfExtents = V(1, 1, 1); t.hitLayers = PlayerLayer; t.continuousCheck = true; });
+    }
+
+    // A breakable's children: whole, then broken to the front and to the back, each broken one with a piece thrown that way.
+    static void Broken(GameObject breakable, params string[] names)
+    {
+        Obj(names[0], breakable.transform);
+        for (int i = 1; i < 3; i++)
+        {
+            var piece = Obj("Piece", Obj(names[i], breakable.transform, active: false).transform);
+            piece.transform.localRotation = Quaternion.AngleAxis(i == 1 ? 0 : 180, Vector3.up);
+            Add<Rigidbody>(piece); Add<randomVelOnEnable>(piece, v => v.veryForward = true);
+        }
     }
 
     static void Player()
@@ -233,6 +246,8 @@ public static class Scenes
         Source(player);
         var cam = Obj("Main Camera", Obj("Camera Holder", player.transform, V(0, 1.6f, 0)).transform);
         Add<Camera>(cam); Add<PostProcessingBehaviour>(cam); Source(cam); Add<invertCamera>(cam);
+        // Child 0 is the ears, which mirror mode turns round.
+        Obj("Audio Listener", cam.transform);
         var gunCam = Obj("Gun Camera", cam.transform);
         Add<Camera>(gunCam); Add<PostProcessingBehaviour>(gunCam);
         // The held weapon's hitbox is on only while it swings: `set .../Held Weapon BoxCollider.enabled true`.
@@ -259,7 +274,7 @@ public static class Scenes
         var alert = Obj("Alert Text", enemy.transform, V(0, 2.5f, 0));
         Add<TextMesh>(alert, t => t.text = "!"); Add<hideAfterTime>(alert);
         var eyes = Obj("Eyes", enemy.transform, V(0, dog ? 0.7f : 1.6f, 0)).transform;
-        damageOnTriggerEnter Hitbox(GameObject g) { Box(g, V(0.4f, 0.4f, 1.2f), V(0, 0, 0.3f), true); return Add<damageOnTriggerEnter>(g, d => { d.charSound = Clip("Hit"); d.wallSound = Clip("Clang"); }); }
+        damageOnTriggerEnter Hitbox(GameObject g) { g.layer = 2; Box(g, V(0.4f, 0.4f, 1.2f), V(0, 0, 0.3f), true); return Add<damageOnTriggerEnter>(g, d => { d.charSound = Clip("Hit"); d.wallSound = Clip("Clang"); }); }
         Transform weapons, flashes = null;
         var hitboxes = new List<damageOnTriggerEnter>();
         if (dog)
@@ -332,8 +347,6 @@ public static class Scenes
         {
             Source(effect, Clip("Ricochet"));
             Add<playSoundOnEnable>(effect);
-            var debris = Obj("Debris", effect.transform);
-            Add<Rigidbody>(debris); Add<randomVelOnEnable>(debris, r => r.unparent = false);
         }
         else Add<splatOnColission>(particles);
         Add<playParticleOnEnable>(effect);

@@ -274,6 +274,7 @@ public class LevelTests : GameTest
         Kill("Suitman");
         var body = Find("Pool Master/Pool_DeadSuitmen/Dead Suitman(Clone)#1");
         Assert.True(body.activeSelf);
+        Assert.InRange(body.transform.Find("Hips").position.y, 0.5f, 1.5f);
         Assert.InRange(body.GetComponent<ragdoll>().rootBody.velocity.magnitude, 80, 90);
         Assert.Equal("2 LEFT", CorpseText(1));
         var dropped = Find("Pool Master").transform.GetChild(8 + gun).GetComponentsInChildren<grabbableWeapon>().Last();
@@ -304,14 +305,22 @@ public class LevelTests : GameTest
     {
         Start();
         StartLevel(1);
+        var piece = Get<Rigidbody>("Door/Broken Forward/Piece");
+        var spark = Find("Pool Master/Pool_Sparks/Sparks(Clone)#1");
+        Find("Melee Suitman/Weapons").GetComponentsInChildren<BoxCollider>().Single().enabled = true;
+        poolMaster.enemyBullets.Spawn(new Vector3(3.6f, 1.2f, 35)).GetComponent<Rigidbody>().velocity = Vector3.back * 100;
+        Run("wait 0.2");
+        Assert.False(spark.activeSelf);
         foreach (var from in new[] { new Vector3(0, 1, 45), new Vector3(-8, 1, 4), new Vector3(8, 1, 4) })
             poolMaster.enemyBullets.Spawn(from).GetComponent<Rigidbody>().velocity = Vector3.forward * 100;
         Run("wait 0.2");
-        Assert.True(Find("Pool Master/Pool_Sparks/Sparks(Clone)#1").activeSelf);
+        Assert.True(spark.activeSelf);
         Assert.Equal(5000, Get<ParticleSystem>("Decal Pools/Bullet Decals").particles.Length);
         Assert.True(Find("Glass/Shards Forward").activeSelf);
         Assert.True(Find("Door/Broken Forward").activeSelf);
         Assert.True(Get<Rigidbody>("Door").velocity.z > 0);
+        Assert.Null(piece.transform.parent);
+        Assert.True(piece.velocity.z > 0);
         poolMaster.enemyBullets.Spawn(new Vector3(0, 1, 0)).GetComponent<Rigidbody>().velocity = Vector3.back * 100;
         Run("wait 0.2");
         Assert.Throws<System.Exception>(() => Find("Player"));

@@ -128,17 +128,16 @@ public class WorldTests : GameTest
         var sparks = poolMaster.sparks.Spawn(Vector3.zero);
         Assert.True(sparks.transform.GetChild(0).GetComponent<ParticleSystem>().isPlaying);
         Assert.True(sparks.GetComponent<AudioSource>().isPlaying);
-        Run("wait 0.1");
-        Assert.True(sparks.transform.GetChild(1).GetComponent<Rigidbody>().velocity.magnitude > 0);
-        Run("wait 0.45");
+        Run("wait 0.55");
         Assert.False(sparks.activeSelf);
         sparks.transform.GetChild(0).GetComponent<ParticleSystem>().Stop();
         for (int i = 0; i < 6; i++)
         {
             if (i == 4) Run("wait 0.0167");
-            poolMaster.sparks.Spawn(Vector3.zero);
+            poolMaster.sparks.Spawn(Vector3.one);
         }
         Assert.True(sparks.activeSelf);
+        Assert.All(sparks.GetComponentsInChildren<Transform>(), t => Assert.Equal(Vector3.one, t.position));
         Assert.True(sparks.transform.GetChild(0).GetComponent<ParticleSystem>().isPlaying);
         Run("wait 0.4");
         Assert.True(sparks.activeSelf);
@@ -216,7 +215,8 @@ public class WorldTests : GameTest
         var merged = Get<MeshFilter>("Walls").mesh.vertices;
         Assert.Equal(24, merged.Length);
         Assert.Equal(new Vector3(-12.5f, 0, -10), merged[0]);
-        Assert.All(Find("Walls").GetComponentsInChildren<MeshRenderer>(), r => Assert.False(r.enabled));
+        Assert.All(Find("Walls").transform.Cast<Transform>(), wall => Assert.False(wall.GetComponent<MeshRenderer>().enabled));
+        Assert.True(Get<MeshRenderer>("Walls").enabled);
     }
 
     [Fact]
@@ -251,7 +251,9 @@ public class WorldTests : GameTest
         Assert.Equal("True", File.ReadAllLines("settings.avarice")[14]);
         Assert.False(Find("_Meta/Canvas/Pause Menu").activeSelf);
         Assert.Equal(-1, Get<Camera>("Player/Camera Holder/Main Camera").projectionMatrix[0, 0]);
-        Assert.Equal(180, Quaternion.Angle(Quaternion.identity, Find("Player/Camera Holder/Main Camera/Gun Camera").transform.localRotation), 1);
+        Assert.Equal(180, Quaternion.Angle(Quaternion.identity, Find("Player/Camera Holder/Main Camera/Audio Listener").transform.localRotation), 1);
+        Run("set Player Transform.position 4,0,28.5", "set Player/Camera Holder/Main Camera/Gun Camera/Held Weapon BoxCollider.enabled true", "wait 0.1");
+        Assert.Throws<System.Exception>(() => Find("Melee Suitman"));
     }
 
     [Theory]
