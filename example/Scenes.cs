@@ -297,7 +297,7 @@ public static class Scenes
         Add<coreAI>(enemy, ai =>
         {
             ai.weapon = weapon; ai.imADog = dog; ai.eyes = eyes; ai.weapons = weapons; ai.flashes = flashes;
-            ai.alertNoise = new[] { Clip("Hey") }; ai.fastSteps = Clip("Run"); ai.slowSteps = Clip("Walk"); ai.stunSound = Clip("Stun");
+            ai.alertNoise = new[] { Clip("Hey") }; ai.fastSteps = Clip("Run", 60); ai.slowSteps = Clip("Walk", 60); ai.stunSound = Clip("Stun");
             ai.suits = new[] { new Material("Red Suit"), new Material("Green Suit") };
             ai.blockingLayers = World; ai.chaseBlockingLayers = World;
         });

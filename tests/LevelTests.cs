@@ -219,6 +219,7 @@ public class LevelTests : GameTest
         Find("Dog").transform.rotation = Quaternion.LookRotation(Vector3.right);
         Run("wait 0.3");
         Assert.True(Get<Rigidbody>("Dog").velocity.x < 0);
+        Assert.Equal("Walk", Get<AudioSource>("Dog/Footsteps").clip.name);
         Run("wait 1");
         Assert.True(Find("Melee Suitman").transform.position.z < 29.5f);
 
@@ -232,7 +233,7 @@ public class LevelTests : GameTest
         Start();
         StartLevel(1);
         Kill("Suitman"); Kill("Dog");
-        Run("set Player health.god true", "set Player Transform.position 4,0,20", "wait 0.5", "set Player Transform.position -14,0,30", "wait 0.5", "set Player Transform.position 14,0,30", "wait 5");
+        Run("set Player health.god true", "set Player Transform.position 4,0,20", "wait 0.5", "set Player Transform.position -14,0,30", "wait 1", "set Player Transform.position 14,0,30", "wait 5");
         Assert.True(Get<coreAI>("Melee Suitman").wander);
         Assert.False(Get<coreAI>("Melee Suitman").alerted);
 
@@ -311,14 +312,16 @@ public class LevelTests : GameTest
         poolMaster.enemyBullets.Spawn(new Vector3(3.6f, 1.2f, 35)).GetComponent<Rigidbody>().velocity = Vector3.back * 100;
         Run("wait 0.2");
         Assert.False(spark.activeSelf);
-        foreach (var from in new[] { new Vector3(0, 1, 45), new Vector3(-8, 1, 4), new Vector3(8, 1, 4) })
+        foreach (var from in new[] { new Vector3(0, 1, 45), new Vector3(-8, 1, 4), new Vector3(8.5f, 1, 4) })
             poolMaster.enemyBullets.Spawn(from).GetComponent<Rigidbody>().velocity = Vector3.forward * 100;
         Run("wait 0.2");
         Assert.True(spark.activeSelf);
         Assert.Equal(5000, Get<ParticleSystem>("Decal Pools/Bullet Decals").particles.Length);
         Assert.True(Find("Glass/Shards Forward").activeSelf);
         Assert.True(Find("Door/Broken Forward").activeSelf);
-        Assert.True(Get<Rigidbody>("Door").velocity.z > 0);
+        Run("set Door Rigidbody.velocity 50,0,0", "wait 0.2");
+        Assert.Equal(new Vector3(8, 0, 8), Find("Door").transform.position);
+        Assert.NotEqual(Quaternion.identity, Find("Door").transform.rotation);
         Assert.Null(piece.transform.parent);
         Assert.True(piece.velocity.z > 0);
         poolMaster.enemyBullets.Spawn(new Vector3(0, 1, 0)).GetComponent<Rigidbody>().velocity = Vector3.back * 100;

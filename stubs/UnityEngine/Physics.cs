@@ -211,9 +211,16 @@ namespace UnityEngine
             foreach (var b in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Rigidbody>()).ToList())
             {
                 if (b.isKinematic) continue;
-                var move = b.velocity * dt;
-                for (int axis = 0; axis < 3; axis++) if (((int)b.constraints & (2 << axis)) != 0) move[axis] = 0;
-                b.transform.position += move;
+                // A hinge with no connected body holds its body to the world at its anchor: it may only turn about its axis.
+                var hinge = b.GetComponent<HingeJoint>();
+                if (hinge)
+                {
+                    var hingeAxis = b.transform.TransformDirection(hinge.axis).normalized;
+                    b.velocity = Vector3.zero;
+                    b.angularVelocity = hingeAxis * Vector3.Dot(b.angularVelocity, hingeAxis);
+                }
+                for (int axis = 0; axis < 3; axis++) if (((int)b.constraints & (2 << axis)) != 0) b.velocity[axis] = 0;
+                b.transform.position += b.velocity * dt;
                 if (b.angularVelocity.sqrMagnitude > 0)
                     b.transform.rotation = Quaternion.AngleAxis(b.angularVelocity.magnitude * dt * Mathf.Rad2Deg, b.angularVelocity) * b.transform.rotation;
             }
