@@ -117,9 +117,17 @@ public static class Commands
         if (type == typeof(GameObject)) return Resolve(text);
         if (typeof(Component).IsAssignableFrom(type)) return Resolve(text).GetComponent(type);
         if (type.IsEnum) return Enum.Parse(type, text);
+        if (type.IsArray)
+        {
+            var items = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var array = Array.CreateInstance(type.GetElementType(), items.Length);
+            for (int i = 0; i < items.Length; i++) array.SetValue(Convert(items[i], type.GetElementType()), i);
+            return array;
+        }
         throw new Exception("can't make a " + type.Name + " of " + text);
     }
 
+    static string Parts(params string[] parts) => string.Join(", ", parts.Where(s => s != null));
     static string A(Color c) => string.Join(",", new[] { c.r, c.g, c.b, c.a }.Select(f => f.ToString("0.00", Inv)));
 
     // Prints the object and its children: active or not, and what each one shows.
@@ -136,13 +144,16 @@ public static class Commands
             Scrollbar s => "scroll " + s.value.ToString("0.00", Inv),
             TextMesh t => $"text \"{t.text}\"",
             TextMeshPro t => $"text \"{t.text}\"",
-            AudioSource a => a.isPlaying ? $"playing \"{a.clip.name}\"" : null,
-            Renderer r => r.sharedMaterial ? "material " + r.sharedMaterial.name : null,
+            AudioSource a => Parts(a.isPlaying ? $"playing \"{a.clip.name}\"" : null,
+                a.lastOneShot ? $"last one-shot \"{a.lastOneShot.name}\" at {a.lastOneShotVolume.ToString("0.00", Inv)}" : null),
+            Renderer r => Parts(r.sharedMaterial ? "material " + r.sharedMaterial.name : null, r.enabled ? null : "renderer off"),
+            Animation an => an.lastPlayed == null ? null : $"animation \"{an.lastPlayed}\"",
+            MeshFilter f => f.sharedMesh ? f.sharedMesh.vertices.Length + " vertices" : null,
             Light l => l.enabled ? "light on" : "light off",
             ParticleSystem p => (p.isPlaying ? "playing, " : "") + p.particles.Length + " particles",
             Camera cam => "fov " + cam.fieldOfView.ToString(Inv),
             _ => null
-        }).Where(s => s != null).ToList();
+        }).Where(s => !string.IsNullOrEmpty(s)).ToList();
         var button = g.GetComponent<Selectable>();
         if (button && !button.interactable) parts.Add("not interactable");
         Out.WriteLine(new string(' ', depth * 2) + g.name + (g.activeSelf ? "" : " (inactive)") + (parts.Count > 0 ? ": " + string.Join("; ", parts) : ""));

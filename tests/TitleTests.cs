@@ -219,8 +219,9 @@ public class TitleTests : GameTest
     {
         Start();
         StartLevel(1);
-        Run("set Player Transform.position 0,0,40", "call Suitman healthMessenger.takeDamage true 0,0,1", "call Dog healthMessenger.takeDamage true 0,0,1",
+        var won = Run("set Player Transform.position 0,0,40", "call Suitman healthMessenger.takeDamage true 0,0,1", "call Dog healthMessenger.takeDamage true 0,0,1",
             "call Melee Suitman healthMessenger.takeDamage true 0,0,1", "wait 0.5");
+        Assert.Equal("Steam: achievement 0 unlocked\n", won);
         Assert.Equal("LEVELS UNLOCKED!\n4, 5, 6", Get<Text>(Fader + "/Unlock/Text").text);
         Assert.True(Get<Image>(Fader + "/Unlock").color.a > 1);
         Assert.True(SteamUserStats.GetAchievement("0", out bool levels) && levels);

@@ -194,17 +194,19 @@ public class WorldTests : GameTest
     {
         Start();
         StartLevel(1);
-        AudioSource Throw(Vector3 from, Vector3 velocity)
+        AudioSource Throw(Vector3 from, Vector3 velocity, bool hitbox = true)
         {
             var pickup = poolMaster.weapons[6].Spawn(from);
             Run("wait 0.02");
+            pickup.GetComponent<damageOnTriggerEnter>().active = hitbox;
             pickup.GetComponent<Rigidbody>().velocity = velocity;
             Run("wait 0.3");
             return pickup.GetComponent<AudioSource>();
         }
         Assert.Equal(1, Throw(new Vector3(10, 1, 20), Vector3.right * 12).lastOneShotVolume, 2);
         Assert.Equal(0.5f, Throw(new Vector3(10, 1, 16), Vector3.right * 7).lastOneShotVolume, 2);
-        Assert.Null(Throw(new Vector3(4, 1, 27.5f), Vector3.forward * 7).lastOneShot);
+        // With its hitbox off, as a dropped weapon's, it flies into the melee suitman.
+        Assert.Null(Throw(new Vector3(4, 1, 27.5f), Vector3.forward * 7, false).lastOneShot);
     }
 
     [Fact]

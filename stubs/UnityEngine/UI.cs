@@ -32,14 +32,19 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite, overrideSprite;
-        public float fillAmount = 1;
+        float fill = 1;
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
     }
     public class RawImage : Graphic { }
     public class Text : Graphic { public string text = ""; }
 
     public class Selectable : Behaviour { public bool interactable = true; }
     public class Button : Selectable { }
-    public class Scrollbar : Selectable { public float value; }
+    public class Scrollbar : Selectable
+    {
+        float position;
+        public float value { get => position; set => position = Mathf.Clamp01(value); }
+    }
 
     public class Toggle : Selectable
     {
