@@ -77,7 +77,8 @@ namespace UnityEngine
             else if (!mb.ownEnabled && mb.live) { mb.live = false; Call(mb, "OnDisable"); }
         }
 
-        static List<MonoBehaviour> Ordered(IEnumerable<GameObject> objects) => objects.SelectMany(g => g.components.OfType<MonoBehaviour>())
+        // The behaviours of active objects, in execution order, then hierarchy order.
+        static List<MonoBehaviour> ActiveBehaviours() => AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>())
             .OrderBy(m => executionOrder.TryGetValue(m.GetType(), out var order) ? order : 0).ToList();
 
         // Unity's serializer never leaves a public array or string null.
@@ -120,7 +121,7 @@ namespace UnityEngine
             }
         }
 
-        internal static List<MonoBehaviour> LiveBehaviours() => Ordered(AllObjects().Where(g => g.activeInHierarchy)).Where(m => m.live).ToList();
+        internal static List<MonoBehaviour> LiveBehaviours() => ActiveBehaviours().Where(m => m.live).ToList();
 
         static void Each(List<MonoBehaviour> list, string message)
         {
@@ -197,7 +198,7 @@ namespace UnityEngine
                 suspended--;
                 SceneManager.active = new Scene { buildIndex = index };
                 Time.levelStart = Time.time; Time.timeSinceLevelLoad = 0;
-                foreach (var mb in Ordered(AllObjects().Where(g => g.activeInHierarchy)))
+                foreach (var mb in ActiveBehaviours())
                     if (!mb.destroyed && mb.gameObject.activeInHierarchy) Wake(mb);
                 SceneManager.RaiseLoaded();
                 DestroyMarked();

@@ -66,10 +66,11 @@ namespace UnityEngine
     public class HingeJoint : Component
     {
         public Vector3 axis = Vector3.up;
+        internal Vector3 worldAxis => transform.TransformDirection(axis).normalized;
         /// <summary>The body's angular speed about the hinge axis, in degrees a second.</summary>
         public float velocity
         {
-            get { var b = GetComponent<Rigidbody>(); return b ? Vector3.Dot(b.angularVelocity, transform.TransformDirection(axis).normalized) * Mathf.Rad2Deg : 0; }
+            get { var b = GetComponent<Rigidbody>(); return b ? Vector3.Dot(b.angularVelocity, worldAxis) * Mathf.Rad2Deg : 0; }
         }
     }
 
@@ -215,9 +216,8 @@ namespace UnityEngine
                 var hinge = b.GetComponent<HingeJoint>();
                 if (hinge)
                 {
-                    var hingeAxis = b.transform.TransformDirection(hinge.axis).normalized;
                     b.velocity = Vector3.zero;
-                    b.angularVelocity = hingeAxis * Vector3.Dot(b.angularVelocity, hingeAxis);
+                    b.angularVelocity = hinge.worldAxis * Vector3.Dot(b.angularVelocity, hinge.worldAxis);
                 }
                 for (int axis = 0; axis < 3; axis++) if (((int)b.constraints & (2 << axis)) != 0) b.velocity[axis] = 0;
                 b.transform.position += b.velocity * dt;
