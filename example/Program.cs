@@ -150,7 +150,7 @@ public static class Commands
             Animation an => an.lastPlayed == null ? null : $"animation \"{an.lastPlayed}\"",
             MeshFilter f => f.sharedMesh ? f.sharedMesh.vertices.Length + " vertices" : null,
             Light l => l.enabled ? "light on" : "light off",
-            ParticleSystem p => (p.isPlaying ? "playing, " : "") + p.particles.Length + " particles",
+            ParticleSystem p => (p.isPlaying ? "playing, " : "") + p.particles.Length + " particles, " + p.particles.Count(x => x.startSize > 0) + " drawn",
             Camera cam => "fov " + cam.fieldOfView.ToString(Inv),
             _ => null
         }).Where(s => !string.IsNullOrEmpty(s)).ToList();

@@ -105,6 +105,7 @@ public class LevelTests : GameTest
         var level = snowflakeManager.FlakeData[0];
         Assert.Equal(new[] { complete, time, melee, guns }, new[] { level.complete, level.time, level.melee, level.guns });
         Assert.Equal(time, Get<Text>("_Meta/Canvas/Level Complete/Time/Text").text.Contains("#E59300FF"));
+        Assert.Equal(time, Get<Animation>("_Meta/Canvas/Level Complete/Time/Snowflake").lastPlayed != null);
     }
 
     [Fact]

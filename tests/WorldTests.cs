@@ -49,6 +49,15 @@ public class WorldTests : GameTest
         Assert.Equal(5000, decals.particles.Length);
         Assert.Equal(new Vector3(7, 8, 9), decals.particles[0].position);
         Assert.Equal(new Vector3(4, 5, 6), decals.particles[2].position);
+
+        // Blood splats on a wall within 5 units ahead of it, not on the character it starts on.
+        var splats = Get<ParticleSystem>("Decal Pools/Splat Decals");
+        Run("set Melee Suitman Transform.position 4,0,48", "set Melee Suitman health.god true");
+        poolMaster.bloodParticle.Spawn(new Vector3(4, 1.2f, 47.5f), Quaternion.identity);
+        poolMaster.bloodParticle.Spawn(new Vector3(-8, 1.2f, 46), Quaternion.identity);
+        Run("wait 0.15");
+        Assert.Equal(2, splats.particles.Count(p => p.startSize > 0));
+        Assert.True((splats.particles[1].position - new Vector3(4, 1.2f, 51.5f)).magnitude < 1e-3f);
     }
 
     [Fact]

@@ -41,8 +41,8 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        /// <summary>The name of the clip last played ("" for the default clip).</summary>
-        public string lastPlayed;
+        /// <summary>The name of the clip last played ("" for the default clip, null until one plays).</summary>
+        public string lastPlayed { get; private set; }
         public bool Play() { lastPlayed = ""; return true; }
         public bool Play(string clip) { lastPlayed = clip; return true; }
     }
@@ -62,11 +62,31 @@ namespace UnityEngine
         }
         public bool isPlaying { get; private set; }
         public Particle[] particles = new Particle[0];
-        public void Play(bool withChildren = true) { isPlaying = true; }
+        /// <summary>Set by Play to the colliders it starts in or on, which its particles pass through; null once they have flown.</summary>
+        internal List<Collider> startedIn;
+        GameObject hitObject;
+        ParticleCollisionEvent hit;
+        public void Play(bool withChildren = true) { isPlaying = true; startedIn = Physics.CollidersAt(transform.position); }
         public void Stop() { isPlaying = false; }
         public void SetParticles(Particle[] ps, int size) { particles = ps.Take(size).ToArray(); }
-        /// <summary>No particle flies here, so no particle ever collides.</summary>
-        public int GetCollisionEvents(GameObject other, List<ParticleCollisionEvent> events) => 0;
+
+        /// <summary>The particles fly along the system's forward up to 5 units; the first solid collider met gets the hit.</summary>
+        internal void Fly()
+        {
+            hitObject = Physics.ParticleCast(transform.position, transform.forward, 5, startedIn, out var h) ? h.collider.gameObject : null;
+            startedIn = null;
+            if (!hitObject) return;
+            hit = new ParticleCollisionEvent { intersection = h.point, normal = h.normal };
+            foreach (var mb in GetComponents<MonoBehaviour>()) Engine.Call(mb, "OnParticleCollision", hitObject);
+        }
+
+        public int GetCollisionEvents(GameObject other, List<ParticleCollisionEvent> events)
+        {
+            if (!hitObject || hitObject != other) return 0;
+            events.Clear();
+            events.Add(hit);
+            return 1;
+        }
     }
 
     public class Mesh : Object

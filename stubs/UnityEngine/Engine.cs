@@ -148,6 +148,7 @@ namespace UnityEngine
             {
                 fixedClock -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
+                Physics.FlyParticles();
                 Each(LiveBehaviours(), "FixedUpdate");
                 Physics.Simulate(Time.fixedDeltaTime);
                 StartNew();

@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics: box and sphere colliders as world axis-aligned bounds, ray, sphere
-// and box casts, bodies that move by their velocities, and trigger and collision messages. Unity
-// can't run here; there is no gravity and no collision response.
+// and box casts, bodies that move by their velocities, trigger and collision messages, and particles
+// that report the first solid collider ahead. Unity can't run here; there is no gravity and no
+// collision response.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -162,6 +163,17 @@ namespace UnityEngine
             hit = CastAll(origin, direction, maxDistance, radius, false, layerMask).FirstOrDefault();
             return hit.collider;
         }
+        /// <summary>The colliders that a point is in or on.</summary>
+        internal static List<Collider> CollidersAt(Vector3 p) =>
+            Colliders(~0).Where(c => c.IsSphere ? (p - c.WorldBounds.center).magnitude <= ((SphereCollider)c).WorldRadius + 1e-3f : Overlap(c.WorldBounds.min, c.WorldBounds.max, p, 1e-3f)).ToList();
+
+        /// <summary>The nearest solid collider on the ray, leaving out those given.</summary>
+        internal static bool ParticleCast(Vector3 origin, Vector3 direction, float maxDistance, List<Collider> passed, out RaycastHit hit)
+        {
+            hit = CastAll(origin, direction, maxDistance, 0, false, ~0).FirstOrDefault(h => !h.collider.isTrigger && !passed.Contains(h.collider));
+            return hit.collider;
+        }
+
         /// <summary>The box's half extents grow each collider's bounds; what overlaps at the start is hit at distance 0.</summary>
         public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
@@ -204,6 +216,13 @@ namespace UnityEngine
             var body = to.attachedRigidbody;
             if (body && body.gameObject != to.gameObject) targets.Add(body.gameObject);
             foreach (var g in targets) foreach (var mb in g.GetComponents<MonoBehaviour>()) Engine.Call(mb, message, arg);
+        }
+
+        /// <summary>Particles played before this physics step fly.</summary>
+        internal static void FlyParticles()
+        {
+            foreach (var p in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<ParticleSystem>()).Where(p => p.startedIn != null).ToList())
+                p.Fly();
         }
 
         /// <summary>One physics step: bodies move, then trigger and collision messages go out.</summary>
