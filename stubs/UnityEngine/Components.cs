@@ -63,28 +63,26 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public Particle[] particles = new Particle[0];
         /// <summary>Set by Play to the colliders it starts in or on, which its particles pass through; null once they have flown.</summary>
-        internal List<Collider> startedIn;
-        GameObject hitObject;
-        ParticleCollisionEvent hit;
-        public void Play(bool withChildren = true) { isPlaying = true; startedIn = Physics.CollidersAt(transform.position); }
+        internal Collider[] startedIn;
+        RaycastHit hit;
+        public void Play(bool withChildren = true) { isPlaying = true; startedIn = Physics.OverlapSphere(transform.position, 1e-3f, ~0); }
         public void Stop() { isPlaying = false; }
         public void SetParticles(Particle[] ps, int size) { particles = ps.Take(size).ToArray(); }
 
         /// <summary>The particles fly along the system's forward up to 5 units; the first solid collider met gets the hit.</summary>
         internal void Fly()
         {
-            hitObject = Physics.ParticleCast(transform.position, transform.forward, 5, startedIn, out var h) ? h.collider.gameObject : null;
+            Physics.ParticleCast(transform.position, transform.forward, 5, startedIn, out hit);
             startedIn = null;
-            if (!hitObject) return;
-            hit = new ParticleCollisionEvent { intersection = h.point, normal = h.normal };
-            foreach (var mb in GetComponents<MonoBehaviour>()) Engine.Call(mb, "OnParticleCollision", hitObject);
+            if (!hit.collider) return;
+            foreach (var mb in GetComponents<MonoBehaviour>()) Engine.Call(mb, "OnParticleCollision", hit.collider.gameObject);
         }
 
         public int GetCollisionEvents(GameObject other, List<ParticleCollisionEvent> events)
         {
-            if (!hitObject || hitObject != other) return 0;
+            if (!hit.collider || hit.collider.gameObject != other) return 0;
             events.Clear();
-            events.Add(hit);
+            events.Add(new ParticleCollisionEvent { intersection = hit.point, normal = hit.normal });
             return 1;
         }
     }

@@ -163,12 +163,8 @@ namespace UnityEngine
             hit = CastAll(origin, direction, maxDistance, radius, false, layerMask).FirstOrDefault();
             return hit.collider;
         }
-        /// <summary>The colliders that a point is in or on.</summary>
-        internal static List<Collider> CollidersAt(Vector3 p) =>
-            Colliders(~0).Where(c => c.IsSphere ? (p - c.WorldBounds.center).magnitude <= ((SphereCollider)c).WorldRadius + 1e-3f : Overlap(c.WorldBounds.min, c.WorldBounds.max, p, 1e-3f)).ToList();
-
         /// <summary>The nearest solid collider on the ray, leaving out those given.</summary>
-        internal static bool ParticleCast(Vector3 origin, Vector3 direction, float maxDistance, List<Collider> passed, out RaycastHit hit)
+        internal static bool ParticleCast(Vector3 origin, Vector3 direction, float maxDistance, Collider[] passed, out RaycastHit hit)
         {
             hit = CastAll(origin, direction, maxDistance, 0, false, ~0).FirstOrDefault(h => !h.collider.isTrigger && !passed.Contains(h.collider));
             return hit.collider;
