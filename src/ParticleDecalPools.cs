@@ -44,10 +44,10 @@ public class ParticleDecalPools : MonoBehaviour
         else if( instance != this )
         {
             Destroy( gameObject );
+            return;
         }
 
-        // Decals are static and rebuilt here, so a second instance resets them before its own
-        // object is destroyed.
+        // Decals are static and rebuilt here by the kept instance only; a second one leaves them.
         decals = new DecalSystem[2];
 
         decals[0].maxDecals = 5000;

@@ -42,6 +42,8 @@ public class ReliableTrigger : MonoBehaviour {
 
 
 	virtual protected void OnEnable() {
+		// The first cast after enabling starts where the object stands.
+		lastPos = transform.position;
 	}
 
 	virtual protected void OnDisable() {
@@ -120,13 +122,13 @@ public class ReliableTrigger : MonoBehaviour {
 
 	// Helper enable for moving objects too quickly for boxcast
 	public Collider[] GetOverlappingObjects() {
-		// Convert local to global halfExtents without clamping to identity flipping.
+		// Convert local to global halfExtents.
 		Vector3 resizedHalfExtents = transform.gameObject.transform.lossyScale;
-		// Scale is multiplied per axis with its sign kept, so a negative scale gives a negative
-		// extent.
-		resizedHalfExtents.x *= halfExtents.x;
-		resizedHalfExtents.y *= halfExtents.y;
-		resizedHalfExtents.z *= halfExtents.z;
+		// Scale is multiplied per axis and its sign dropped, so a mirrored object still gets a
+		// positive extent.
+		resizedHalfExtents.x = Mathf.Abs(resizedHalfExtents.x * halfExtents.x);
+		resizedHalfExtents.y = Mathf.Abs(resizedHalfExtents.y * halfExtents.y);
+		resizedHalfExtents.z = Mathf.Abs(resizedHalfExtents.z * halfExtents.z);
 
 		// The cast covers the whole path since last frame, so a fast mover cannot skip past a thin
 		// collider.
@@ -134,7 +136,7 @@ public class ReliableTrigger : MonoBehaviour {
 
 		// When the object has not moved, direction is zero and distance is zero, so this checks
 		// the box only where it stands.
-		RaycastHit[] hits = Physics.BoxCastAll( gameObject.transform.position, resizedHalfExtents, dir.normalized, gameObject.transform.rotation, dir.magnitude, hitLayers );
+		RaycastHit[] hits = Physics.BoxCastAll( lastPos, resizedHalfExtents, dir.normalized, gameObject.transform.rotation, dir.magnitude, hitLayers );
 
 		Collider[] colliders = new Collider[hits.Length];
 		for( int i = 0; i < colliders.Length; i ++ ) {

@@ -54,9 +54,8 @@ public class bulletTracker : MonoBehaviour {
 			
 		
 		
-		collisionCheck(transform.position);
-		// Hit state is reset after the first check, so a hit found by that check is cleared and
-		// detected again on the next physics step.
+		// Hit state is reset before the first check, so a hit found by that check is kept and
+		// reached on the next physics steps.
 		doneAmount = 0;
 		collided = false;
 		positionWhenHitDetected = Vector3.zero;
@@ -64,6 +63,7 @@ public class bulletTracker : MonoBehaviour {
 		hitInfo = new RaycastHit();
 		glassHit = new RaycastHit();
 		finished = false;
+		collisionCheck(transform.position);
 	}
 	void FixedUpdate () {
 		if (finished)

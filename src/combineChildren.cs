@@ -1,10 +1,12 @@
 using UnityEngine;
+using System.Linq;
 
 public class combineChildren : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>();
+		// This object's own filter, where it has one, takes the merged mesh and is not merged itself.
+		MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>().Where(f => f.gameObject != gameObject).ToArray();
 		CombineInstance[] combine = new CombineInstance[meshFilters.Length];
 		
 		int i = 0;
@@ -17,7 +19,9 @@ public class combineChildren : MonoBehaviour {
 			meshFilters[i].gameObject.GetComponent<MeshRenderer>().enabled = false;
 			i++;
 		}
-		transform.gameObject.AddComponent<MeshFilter>().mesh = new Mesh();
+		if (!GetComponent<MeshFilter>())
+			transform.gameObject.AddComponent<MeshFilter>();
+		transform.GetComponent<MeshFilter>().mesh = new Mesh();
 		// Merges into one submesh in world space, without lightmap data. Child renderers were
 		// disabled above, so only the merged mesh draws.
 		transform.GetComponent<MeshFilter>().mesh.CombineMeshes(combine, true, true, false);

@@ -640,6 +640,7 @@ public class coreAI : MonoBehaviour
     {
         // Cancels pending shots and alerts so nothing fires during the stun.
         StopAllCoroutines();
+        tryingToShoot = false;
         mySource.pitch = Random.Range(0.85f, 1.15f);
         mySource.PlayOneShot(stunSound, 0.33f);
 

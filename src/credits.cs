@@ -14,7 +14,7 @@ public class credits : MonoBehaviour {
 	
 	void Update ()
     {
-        wait -= Time.deltaTime;
+        wait -= Time.unscaledDeltaTime;
         if (wait < 0)
             transform.position += Vector3.up * Time.unscaledDeltaTime * 100;
 

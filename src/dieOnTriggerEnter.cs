@@ -19,12 +19,13 @@ public class dieOnTriggerEnter : MonoBehaviour {
 
     void OnTriggerEnter(Collider other)
     {
-        // The player only breaks it while diving; layer 2, Ignore Raycast, never does.
+        // The player only breaks it while diving; layer 2, Ignore Raycast, never does, nor does
+        // a collider without a body, such as a wall.
         if (other.GetComponent<controls>() && !other.GetComponent<controls>().diving)
         {
             return;
         }
-        if (other.gameObject.layer == 2)
+        if (other.gameObject.layer == 2 || !other.attachedRigidbody)
         {
             return;
         }

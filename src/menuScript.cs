@@ -193,7 +193,7 @@ public class menuScript : MonoBehaviour
 
         if (Input.GetButton("Restart"))
         {
-            restartHold = restartHold + Time.deltaTime;
+            restartHold = restartHold + Time.unscaledDeltaTime;
             // restartHold is reset so that keeping the button held cannot call Restart again every
             // frame.
             if (restartHold >= 1)
@@ -486,7 +486,7 @@ public class menuScript : MonoBehaviour
             deathScreen.SetActive(true);
 
             // Kills shown are total enemies minus those still alive, followed by the elapsed time.
-            enemiesKilled.text = "<color=FFFFFF>" + (enemyManager.totalEnemies - enemyManager.liveEnemies.Count) + "</color>/<color=FFFFFF>" + enemyManager.totalEnemies + "</color><b> ENEMIES SLEIGHN IN </b><color=FFFFFF>" + timer.ToString("00.00") + "</color>";
+            enemiesKilled.text = "<color=#FFFFFF>" + (enemyManager.totalEnemies - enemyManager.liveEnemies.Count) + "</color>/<color=#FFFFFF>" + enemyManager.totalEnemies + "</color><b> ENEMIES SLEIGHN IN </b><color=#FFFFFF>" + timer.ToString("00.00") + "</color>";
 
             gameOver = true;
         }

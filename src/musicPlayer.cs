@@ -39,10 +39,10 @@ public class musicPlayer : MonoBehaviour
             instance = this;
         } else if( instance != this ) {
             Destroy( gameObject );
+            return;
         }
 
-        // Runs even on a copy that was just destroyed, so the static fields below still get set
-        // again.
+        // Only the kept instance sets the static fields below and listens for scene loads.
         DontDestroyOnLoad( gameObject );
         mySource = GetComponent<AudioSource>();
         blackness = transform.GetChild( 0 ).GetComponent<Image>();

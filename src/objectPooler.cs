@@ -62,20 +62,21 @@ public class objectPooler : MonoBehaviour {
 
         GameObject result = myObjs[currentIndex].gameObject;
 
-        result.SetActive(true);
-
         currentIndex += 1;
         if (currentIndex >= poolSize)
         {
             currentIndex = 0;
         }
         // If the next slot is still active the pool is too small; that object is deactivated early
-        // so the following spawn can reuse it.
+        // so the following spawn can reuse it. This one is shown after, so a pool of one restarts
+        // its object instead of hiding it.
         if (myObjs[currentIndex].gameObject.activeSelf)
         {
             myObjs[currentIndex].gameObject.SetActive(false);// and then kill it instead!
             Debug.Log("OVERFLOW! (" + name + ")");
         }
+
+        result.SetActive(true);
 
         return result;
     }

@@ -292,8 +292,6 @@ public class optionsMenu : MonoBehaviour {
         int.TryParse(reader.ReadLine(), out cTimeCheat);
 
         transform.GetChild(2).Find("Mirror Mode").GetComponent<Toggle>().isOn = cMirrorMode;
-        transform.GetChild(2).Find("Weapon Mode").GetComponent<Dropdown>().value = cWeaponCheat;
-        transform.GetChild(2).Find("Game Speed").GetComponent<Dropdown>().value = cTimeCheat;
 
         // Options are listed in unlock order so a dropdown index stays meaningful only while the
         // snowflake total does not drop; a saved index above the unlocked count refers to an
@@ -319,6 +317,7 @@ public class optionsMenu : MonoBehaviour {
         }
         transform.GetChild(2).Find("Game Speed").GetComponent<Dropdown>().ClearOptions();
         transform.GetChild(2).Find("Game Speed").GetComponent<Dropdown>().AddOptions(timeOptions);
+        transform.GetChild(2).Find("Game Speed").GetComponent<Dropdown>().value = cTimeCheat;
 
         List<string> weaponOptions = new List<string>();
         weaponOptions.Add("DEFAULT");
@@ -341,6 +340,7 @@ public class optionsMenu : MonoBehaviour {
         }
         transform.GetChild(2).Find("Weapon Mode").GetComponent<Dropdown>().ClearOptions();
         transform.GetChild(2).Find("Weapon Mode").GetComponent<Dropdown>().AddOptions(weaponOptions);
+        transform.GetChild(2).Find("Weapon Mode").GetComponent<Dropdown>().value = cWeaponCheat;
 
         // Mirror mode is hidden until all 84 snowflakes are collected.
         if (snowflakeManager.totalSnowflakes < 84)

@@ -27,6 +27,7 @@ public class poolMaster : MonoBehaviour
         else if (instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
 

@@ -57,7 +57,7 @@ public class LevelTests : GameTest
         Kill("Dog");
         Run("wait 1", "call Player healthMessenger.takeDamage true 0,0,-1", "wait 0.1");
         Assert.True(Find("_Meta/Canvas/Game Over Popup").activeSelf);
-        Assert.Matches(@"^<color=FFFFFF>1</color>/<color=FFFFFF>3</color><b> ENEMIES SLEIGHN IN </b><color=FFFFFF>0\d\.\d\d</color>$", Get<Text>("_Meta/Canvas/Game Over Popup/Kills").text);
+        Assert.Matches(@"^<color=#FFFFFF>1</color>/<color=#FFFFFF>3</color><b> ENEMIES SLEIGHN IN </b><color=#FFFFFF>0\d\.\d\d</color>$", Get<Text>("_Meta/Canvas/Game Over Popup/Kills").text);
         Run("press Restart", "wait 0.5");
         Assert.True(Find("Dog").activeSelf);
         Assert.False(Find("_Meta/Canvas/Game Over Popup").activeSelf);
@@ -231,6 +231,16 @@ public class LevelTests : GameTest
         Assert.Equal(frozen, Find("Suitman").transform.rotation);
         Assert.Equal(Vector3.zero, Get<Rigidbody>("Suitman").velocity);
 
+        // A gunner stunned while it winds up a shot still goes after the player it then loses.
+        Start();
+        StartLevel(1);
+        Kill("Dog"); Kill("Melee Suitman");
+        Run("set Player health.god true", "set Player Transform.position 0,0,20");
+        for (int i = 0; i < 300 && !Find("Suitman/Flashes").GetComponentsInChildren<ParticleSystem>().Any(p => p.isPlaying); i++) Run("wait 0.0167");
+        // 1.1 s after its first wind-up began, it is winding up another shot, with either gun.
+        Run("wait 0.77", "call Suitman coreAI.stun 0,0,1", "set Player Transform.position -14,0,30", "wait 3");
+        Assert.True(Find("Suitman").transform.position.x < -1);
+
         Start();
         StartLevel(1);
         Kill("Suitman"); Kill("Dog");
@@ -341,6 +351,9 @@ public class LevelTests : GameTest
         Assert.False(Get<menuScript>("_Meta").meleeOnly);
         Run("call Pool Master/Pool_PlayerBullets objectPooler.Spawn -4.6,0.5,20", "set Pool Master/Pool_PlayerBullets/Player Bullet(Clone)#2 Rigidbody.velocity 0,0,100", "wait 0.3");
         Assert.Throws<System.Exception>(() => Find("Dog"));
+        // One that already flies when it is enabled, with a target in reach of that first check.
+        Run("set Pool Master/Pool_PlayerBullets/Player Bullet(Clone)#3 Rigidbody.velocity 0,0,100", "call Pool Master/Pool_PlayerBullets objectPooler.Spawn 4,1,27.5", "wait 0.3");
+        Assert.Throws<System.Exception>(() => Find("Melee Suitman"));
     }
 
     [Fact]

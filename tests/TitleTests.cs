@@ -40,7 +40,11 @@ public class TitleTests : GameTest
         Run("wait 0.02");
         Assert.False(Find("Canvas/Loading Screen").activeSelf);
 
-        Run("call Canvas/Level Select levelSelect.LoadLevel 1", "wait 1", "call _Meta menuScript.BackToMenu", "wait 1",
+        // A second copy that wakes beside it goes, and leaves the first one fading.
+        Object.Instantiate(Get<mainMenu>("Canvas/Main Menu").faderPlayer);
+        Run("wait 0.02", "call Canvas/Level Select levelSelect.LoadLevel 1", "wait 0.1");
+        Assert.True(Get<Image>(Fader + "/Blackness").color.a > 0.3f);
+        Run("wait 1", "call _Meta menuScript.BackToMenu", "wait 1",
             "call Canvas/Level Select levelSelect.LoadLevel 2", "wait 1", "call _Meta menuScript.BackToMenu", "wait 1");
         Assert.Single(Engine.Roots, r => r.name == Fader);
         Run("call Canvas/Main Menu mainMenu.GoOptions");
@@ -282,5 +286,8 @@ public class TitleTests : GameTest
         Assert.InRange(roll.position.y, 40, 80);
         Run("wait 60");
         Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        // Paused, it holds and scrolls all the same.
+        Run("call _LEVEL FADER AND MUSIC PLAYER_(Clone) musicPlayer.FadeOut 22", "wait 0.5", "press Pause", "wait 3");
+        Assert.True(Find("Credits").transform.position.y > 0);
     }
 }

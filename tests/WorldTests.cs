@@ -17,6 +17,19 @@ public class WorldTests : GameTest
         Assert.Equal("OVERFLOW! (Pool_BulletHoles)\nBullet Hole(Clone)\n", Run("call Pool Master/Pool_BulletHoles objectPooler.Spawn 0,0,0"));
         Assert.False(first[0].activeSelf);
         Assert.Equal(first[0], holes.Spawn(Vector3.zero));
+        // A pool of one hands its object back shown each time.
+        var one = new GameObject("Pool_One");
+        one.SetActive(false);
+        var pool = one.AddComponent<objectPooler>();
+        pool.poolSize = 1;
+        pool.pooledObj = holes.pooledObj;
+        one.SetActive(true);
+        Assert.True(pool.Spawn(Vector3.zero).activeSelf);
+        Assert.True(pool.Spawn(Vector3.zero).activeSelf);
+        // A second pool master that wakes goes, and the pools stay the first one's.
+        Object.Instantiate(Find("Pool Master"));
+        Run("wait 0.02");
+        Assert.Same(holes, poolMaster.bulletHoles);
 
         Assert.All(Enumerable.Range(0, 4), _ => Assert.NotNull(poolMaster.sparks.Spawn(Vector3.zero)));
         Assert.Null(poolMaster.sparks.Spawn(Vector3.zero));
@@ -48,6 +61,13 @@ public class WorldTests : GameTest
         Run("wait 0.12");
         Assert.Equal(5000, decals.particles.Length);
         Assert.Equal(new Vector3(7, 8, 9), decals.particles[0].position);
+        Assert.Equal(new Vector3(4, 5, 6), decals.particles[2].position);
+        // A second pool object that starts leaves the decals with the first one's systems.
+        Object.Instantiate(Find("Decal Pools"));
+        Run("wait 0.02");
+        ParticleDecalPools.ManualParticleAdd(Vector3.one * 2, Vector3.up);
+        Run("wait 0.12");
+        Assert.Equal(Vector3.one * 2, decals.particles[1].position);
         Assert.Equal(new Vector3(4, 5, 6), decals.particles[2].position);
 
         // Blood splats on a wall within 5 units ahead of it, not on the character it starts on.
@@ -99,6 +119,11 @@ public class WorldTests : GameTest
         Run("set Player Transform.position 0,0,36", "wait 0.1", "set Door Sensor ReliableTrigger.enabled false");
         Assert.Equal((2, 2), (enters, exits));
         Assert.False(sensor.IsBlocked());
+        // A moving box covers the way it came since the last frame, and from where it is enabled.
+        Run("set Player Transform.position 0,0,39", "set Door Sensor ReliableTrigger.enabled true", "wait 0.1", "set Door Sensor Transform.position 0,1,42", "wait 0.0167");
+        Assert.Equal((3, 2), (enters, exits));
+        Run("set Door Sensor ReliableTrigger.enabled false", "set Door Sensor Transform.position 0,1,30", "set Door Sensor ReliableTrigger.enabled true", "wait 0.0167");
+        Assert.Equal((3, 3), (enters, exits));
     }
 
     [Fact]
@@ -228,6 +253,20 @@ public class WorldTests : GameTest
         Assert.Equal(new Vector3(-12.5f, 0, -10), merged[0]);
         Assert.All(Find("Walls").transform.Cast<Transform>(), wall => Assert.False(wall.GetComponent<MeshRenderer>().enabled));
         Assert.True(Get<MeshRenderer>("Walls").enabled);
+
+        // A parent that has a filter of its own merges into it and keeps drawing.
+        var parent = new GameObject("Merged");
+        parent.AddComponent<MeshFilter>();
+        parent.AddComponent<MeshRenderer>();
+        var part = new GameObject("Part");
+        part.transform.parent = parent.transform;
+        part.AddComponent<MeshFilter>().sharedMesh = Get<MeshFilter>("Walls/Far Wall").sharedMesh;
+        part.AddComponent<MeshRenderer>();
+        parent.AddComponent<combineChildren>();
+        Run("wait 0.02");
+        Assert.Equal(8, parent.GetComponents<MeshFilter>().Single().mesh.vertices.Length);
+        Assert.True(parent.GetComponent<MeshRenderer>().enabled);
+        Assert.False(part.GetComponent<MeshRenderer>().enabled);
     }
 
     [Fact]

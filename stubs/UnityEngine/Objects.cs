@@ -70,12 +70,12 @@ namespace UnityEngine
         }
 
         // Copies what Unity's serializer would: every field of the engine's own components, and the
-        // public or [SerializeField] fields of scripts. References into the copied tree point at
-        // the copies.
+        // public or [SerializeField] fields of scripts, so a copied script wakes anew. References into
+        // the copied tree point at the copies.
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
             if (from is Behaviour b) ((Behaviour)to).ownEnabled = b.ownEnabled;
-            for (var t = from.GetType(); t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+            for (var t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
             {
                 bool engineType = t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -68,7 +68,8 @@ namespace UnityEngine.UI
         public UnityEvent<int> onValueChanged = new UnityEvent<int>();
         /// <summary>Not clamped to the options.</summary>
         public int value { get => v; set { if (v == value) return; v = value; onValueChanged.Invoke(value); } }
-        public void ClearOptions() { options.Clear(); }
+        /// <summary>Also sets the value back to 0, without a change event, as Unity's does.</summary>
+        public void ClearOptions() { options.Clear(); v = 0; }
         public void AddOptions(List<string> texts) { options.AddRange(texts.Select(t => new OptionData { text = t })); }
     }
 }
