@@ -248,7 +248,7 @@ public class damageOnTriggerEnter : MonoBehaviour {
             }
         }
 
-        Collider[] cols = (GetComponents<Collider>());
+        Collider[] cols = GetComponents<Collider>();
         for (int i = 0; i < cols.Length; i++)
         {
             // With several trigger colliders, the last one wins.

@@ -173,7 +173,7 @@ public class health : MonoBehaviour {
                         myCorpseText.GetComponent<AudioSource>().volume = 1f;
                         // Pitch rises as fewer remain: 0 left adds 0.1875; at three quarters left
                         // it adds nothing.
-                        myCorpseText.GetComponent<AudioSource>().pitch += (0.75f - (float)enemiesLeft / (float)enemyManager.totalEnemies)/4f;
+                        myCorpseText.GetComponent<AudioSource>().pitch += (0.75f - (float)enemiesLeft / enemyManager.totalEnemies)/4f;
                         CopyTransforms(transform, dead);
                     }
                     if (myAI)

@@ -79,7 +79,7 @@ public class menuScript : MonoBehaviour
             pauseScreen.transform.GetChild(2).GetChild(0).GetChild(0).GetComponent<Text>().color = Color.white * 0.9f;
         }
         // The par time goes on the pause screen whether or not the time badge is earned.
-        pauseScreen.transform.GetChild(2).GetChild(1).GetChild(0).GetComponent<Text>().text = "TIME:  " + ((float)parTime).ToString("00.00");
+        pauseScreen.transform.GetChild(2).GetChild(1).GetChild(0).GetComponent<Text>().text = "TIME:  " + parTime.ToString("00.00");
         if (snowflakeManager.FlakeData[SceneManager.GetActiveScene().buildIndex -1].time)
         {
             pauseScreen.transform.GetChild(2).GetChild(1).GetChild(1).GetComponent<Image>().sprite = snowFlake;
@@ -269,7 +269,7 @@ public class menuScript : MonoBehaviour
             pauseScreen.SetActive(false);
             // Maps sfxVol onto decibels. For example, a value of 1 gives 1^0.15*50-100 = -50 dB,
             // and a value of 0 gives -100 dB.
-            myMixer.SetFloat("Sound Effects Volume", Mathf.Pow((float)optionsMenu.sfxVol, .15f) * 50 - 100); //unmuteworld
+            myMixer.SetFloat("Sound Effects Volume", Mathf.Pow(optionsMenu.sfxVol, .15f) * 50 - 100); //unmuteworld
             
         }
     }

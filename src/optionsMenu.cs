@@ -168,8 +168,8 @@ public class optionsMenu : MonoBehaviour {
                 controls control = GameObject.Find("Player").GetComponent<controls>();
                 control.gamepad = gamepad;
                 // Slider value 25 becomes 0.1 look sensitivity.
-                control.sensitivityX = (float)mouseSensitivityX/250f;
-                control.sensitivityY = (float)mouseSensitivityY/250f;
+                control.sensitivityX = mouseSensitivityX/250f;
+                control.sensitivityY = mouseSensitivityY/250f;
                 control.canBob = headBob;
                 control.screenShakeEnabled = screenShake;
                 GameObject.Find("Main Camera").GetComponent<PostProcessingBehaviour>().enabled = postProcessing;

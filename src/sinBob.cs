@@ -31,9 +31,9 @@ public class sinBob : MonoBehaviour
 		waveslice = Mathf.Sin(timer);
 		timer += Time.deltaTime * speed;
 		// Wrapping by 2π keeps timer small, preserving float precision.
-		if (timer > (float)Mathf.PI * 2f)
+		if (timer > Mathf.PI * 2f)
 		{
-			timer -= (float)Mathf.PI * 2f;
+			timer -= Mathf.PI * 2f;
 		}
 		base.transform.localPosition = new Vector3(base.transform.localPosition.x, startPos + waveslice * amount, base.transform.localPosition.z);
 		base.transform.localRotation *= Quaternion.AngleAxis(spinSpeed * Time.deltaTime, Vector3.up);

@@ -26,11 +26,11 @@ public class unlocksMenu : MonoBehaviour {
             int.TryParse(buttons.GetChild(i).GetChild(1).GetComponent<Text>().text, out currentNum);
             if (currentNum <= snowflakeManager.totalSnowflakes)
             {
-                blocker.fillAmount -= 1f / (float)(buttons.childCount-1);
+                blocker.fillAmount -= 1f / (buttons.childCount-1);
                 // The first two unlocked rows do not scroll; each later one moves 1.5 row heights.
                 if (i > 1)
                 {
-                    scroll.value -= (1f / (float)(buttons.childCount-1))*1.5f;
+                    scroll.value -= (1f / (buttons.childCount-1))*1.5f;
                 }
             }
             else
