@@ -16,17 +16,17 @@ public class lerpToZero : MonoBehaviour
 
 	private void Awake()
 	{
-		startOffset = base.transform.localPosition;
-		startScale = base.transform.localScale;
+		startOffset = transform.localPosition;
+		startScale = transform.localScale;
 	}
 
 	private void LateUpdate()
 	{
-		base.transform.localPosition = Vector3.Lerp(base.transform.localPosition, finalOffset, Time.deltaTime * speed);
+		transform.localPosition = Vector3.Lerp(transform.localPosition, finalOffset, Time.deltaTime * speed);
 		// A zero finalScale leaves scale untouched, so scale can never ease to zero.
 		if (finalScale != Vector3.zero)
 		{
-			base.transform.localScale = Vector3.Lerp(base.transform.localScale, finalScale, Time.deltaTime * speed);
+			transform.localScale = Vector3.Lerp(transform.localScale, finalScale, Time.deltaTime * speed);
 		}
 	}
 
@@ -35,8 +35,8 @@ public class lerpToZero : MonoBehaviour
 		// Skipped when start offset was zero, unless alwaysReset is set.
 		if (startOffset != Vector3.zero || alwaysReset)
 		{
-			base.transform.localPosition = startOffset;
-			base.transform.localScale = startScale;
+			transform.localPosition = startOffset;
+			transform.localScale = startScale;
 		}
 	}
 }

@@ -35,7 +35,7 @@ public class light : MonoBehaviour
 		if (timer < 0f)
 		{
 			// Squared distance, so 750 means about 27.4 units from the camera.
-			if ((player.position - base.transform.position).sqrMagnitude > 750f)
+			if ((player.position - transform.position).sqrMagnitude > 750f)
 			{
 				myLight.enabled = false;
 			}

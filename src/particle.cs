@@ -7,7 +7,7 @@ public class particle : MonoBehaviour
 		// Checked once on Awake; later option changes do not reactivate it.
 		if (!optionsMenu.particles)
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 }

@@ -19,10 +19,10 @@ public class sinBob : MonoBehaviour
 		// ±10% variation keeps neighbouring pickups out of sync.
 		speed *= Random.Range(0.9f, 1.1f);
 		spinSpeed *= Random.Range(0.9f, 1.1f);
-		startPos = base.transform.localPosition.y;
+		startPos = transform.localPosition.y;
 		Mesh mesh = GetComponent<MeshFilter>().mesh;
 		// Near-infinite bounds stop the mesh being frustum-culled; .mesh edits a per-object copy.
-		mesh.bounds = new Bounds(base.transform.position, Vector3.one * int.MaxValue);
+		mesh.bounds = new Bounds(transform.position, Vector3.one * int.MaxValue);
 		GetComponent<MeshFilter>().mesh = mesh;
 	}
 
@@ -35,7 +35,7 @@ public class sinBob : MonoBehaviour
 		{
 			timer -= Mathf.PI * 2f;
 		}
-		base.transform.localPosition = new Vector3(base.transform.localPosition.x, startPos + waveslice * amount, base.transform.localPosition.z);
-		base.transform.localRotation *= Quaternion.AngleAxis(spinSpeed * Time.deltaTime, Vector3.up);
+		transform.localPosition = new Vector3(transform.localPosition.x, startPos + waveslice * amount, transform.localPosition.z);
+		transform.localRotation *= Quaternion.AngleAxis(spinSpeed * Time.deltaTime, Vector3.up);
 	}
 }

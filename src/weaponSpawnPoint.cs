@@ -35,7 +35,7 @@ public class weaponSpawnPoint : MonoBehaviour
 		{
 			int rareRoll = Random.Range(0, 2);
 			// Index 3 needs the rare roll: chance 1/2 × 1/4 = 1/8 once progress allows it.
-			int weaponIndex = ((rareRoll != 1) ? Random.Range(0, 3) : Random.Range(0, 4));
+			int weaponIndex = (rareRoll != 1) ? Random.Range(0, 3) : Random.Range(0, 4);
 			// Progress caps the pool: under 6 snowflakes only indices 0–1, under 45 only 0–2.
 			if (snowflakeManager.totalSnowflakes < 6)
 			{
@@ -48,23 +48,23 @@ public class weaponSpawnPoint : MonoBehaviour
 			switch (weaponIndex)
 			{
 			case 0:
-				poolMaster.weapons[1].Spawn(base.transform.position, base.transform.rotation);
+				poolMaster.weapons[1].Spawn(transform.position, transform.rotation);
 				break;
 			case 1:
-				poolMaster.weapons[3].Spawn(base.transform.position, base.transform.rotation);
+				poolMaster.weapons[3].Spawn(transform.position, transform.rotation);
 				break;
 			case 2:
-				poolMaster.weapons[6].Spawn(base.transform.position, base.transform.rotation);
+				poolMaster.weapons[6].Spawn(transform.position, transform.rotation);
 				break;
 			case 3:
-				poolMaster.weapons[7].Spawn(base.transform.position, base.transform.rotation);
+				poolMaster.weapons[7].Spawn(transform.position, transform.rotation);
 				break;
 			}
 		}
 		else
 		{
 			int rareRoll = Random.Range(0, 2);
-			int weaponIndex = ((rareRoll != 1) ? Random.Range(0, 3) : Random.Range(0, 4));
+			int weaponIndex = (rareRoll != 1) ? Random.Range(0, 3) : Random.Range(0, 4);
 			if (snowflakeManager.totalSnowflakes < 21)
 			{
 				weaponIndex = Random.Range(0, 2);
@@ -76,20 +76,20 @@ public class weaponSpawnPoint : MonoBehaviour
 			switch (weaponIndex)
 			{
 			case 0:
-				poolMaster.weapons[0].Spawn(base.transform.position, base.transform.rotation);
+				poolMaster.weapons[0].Spawn(transform.position, transform.rotation);
 				break;
 			case 1:
-				poolMaster.weapons[2].Spawn(base.transform.position, base.transform.rotation);
+				poolMaster.weapons[2].Spawn(transform.position, transform.rotation);
 				break;
 			case 2:
-				poolMaster.weapons[4].Spawn(base.transform.position, base.transform.rotation);
+				poolMaster.weapons[4].Spawn(transform.position, transform.rotation);
 				break;
 			case 3:
-				poolMaster.weapons[5].Spawn(base.transform.position, base.transform.rotation);
+				poolMaster.weapons[5].Spawn(transform.position, transform.rotation);
 				break;
 			}
 		}
 		// Each spawn point spawns once, then removes itself.
-		Object.Destroy(base.gameObject);
+		Destroy(gameObject);
 	}
 }
