@@ -123,7 +123,7 @@ public class ReliableTrigger : MonoBehaviour {
 	// Helper enable for moving objects too quickly for boxcast
 	public Collider[] GetOverlappingObjects() {
 		// Convert local to global halfExtents.
-		Vector3 resizedHalfExtents = transform.gameObject.transform.lossyScale;
+		Vector3 resizedHalfExtents = transform.lossyScale;
 		// Scale is multiplied per axis and its sign dropped, so a mirrored object still gets a
 		// positive extent.
 		resizedHalfExtents.x = Mathf.Abs(resizedHalfExtents.x * halfExtents.x);
@@ -190,7 +190,7 @@ public class ReliableTrigger : MonoBehaviour {
 	// Draw a little box so I can see wtf is going on
 	virtual protected void OnDrawGizmos() {
 		// Convert local to global extents without clamping to identity flipping.
-		Vector3 resizedHalfExtents = transform.gameObject.transform.lossyScale;
+		Vector3 resizedHalfExtents = transform.lossyScale;
 		// Doubled because DrawCube draws a unit cube, so the scale must be the full size, not the
 		// half-extents.
 		resizedHalfExtents.x *= halfExtents.x * 2f;

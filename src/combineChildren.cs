@@ -20,7 +20,7 @@ public class combineChildren : MonoBehaviour {
 			i++;
 		}
 		if (!GetComponent<MeshFilter>())
-			transform.gameObject.AddComponent<MeshFilter>();
+			gameObject.AddComponent<MeshFilter>();
 		transform.GetComponent<MeshFilter>().mesh = new Mesh();
 		// Merges into one submesh in world space, without lightmap data. Child renderers were
 		// disabled above, so only the merged mesh draws.

@@ -24,7 +24,7 @@ public class hideAfterTime : MonoBehaviour {
             gameObject.SetActive(false);
             time = 0.66f;
         }
-        Vector3 temp = cam.transform.position - transform.position;
+        Vector3 temp = cam.position - transform.position;
         temp.y = 0;
         transform.forward = temp;
 	}

@@ -41,9 +41,9 @@ public class optionsMenu : MonoBehaviour {
         snowflakeManager.LoadSnowflakeData();
         hub = transform.Find("HUB").gameObject;
         controlsOptions = transform.Find("Controls").gameObject;
-        gameOptions = transform.transform.Find("Game").gameObject;
-        graphicsOptions = transform.transform.Find("Graphics").gameObject;
-        soundOptions = transform.transform.Find("Sound").gameObject;
+        gameOptions = transform.Find("Game").gameObject;
+        graphicsOptions = transform.Find("Graphics").gameObject;
+        soundOptions = transform.Find("Sound").gameObject;
         // The settings file path is relative, so it resolves against the process working
         // directory.
         if (System.IO.File.Exists("settings.avarice"))
