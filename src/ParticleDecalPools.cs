@@ -65,7 +65,7 @@ public class ParticleDecalPools : MonoBehaviour
         decals[1].fakeParticles = new ParticleData[decals[1].maxDecals];
         decals[1].realParticles = new ParticleSystem.Particle[decals[1].maxDecals];
 
-        for( int i = 0; i < 2; i++ )
+        for( int i = 0; i < decals.Length; i++ )
         {
             // Places one starting decal per system at 100 units below the origin, out of view.
             SetParticleData( Vector3.up * -100, Vector3.up, i );

@@ -137,7 +137,7 @@ public class levelSelect : MonoBehaviour
 
         // Button j is level i+1; its four children show complete, time, melee and guns in that
         // order.
-        for (int i = 0; i < 21; i++)
+        for (int i = 0; i < snowflakeManager.FlakeData.Length; i++)
         {
             int j = i + 3;
             //toggle completion status

@@ -51,7 +51,7 @@ public class menuScript : MonoBehaviour
         gunsRect = winScreen.transform.GetChild(3).GetComponent<RectTransform>();
 
         crosshairPieces = new RectTransform[4];
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < crosshairPieces.Length; i++)
         {
             // Uses the static instance rather than this, so a duplicate fills the shared crosshair
             // array from the first menu's children.
