@@ -83,10 +83,10 @@ public class ParticleDecalPools : MonoBehaviour
         }
 
         decals[decalID].fakeParticles[decals[decalID].particleIndex].Position = pos;
-        Vector3 dummy = Quaternion.LookRotation( nml ).eulerAngles;
+        Vector3 eulerRotation = Quaternion.LookRotation( nml ).eulerAngles;
         // Random spin about the surface normal so the decals don't all line up.
-        dummy.z = Random.Range( 0, 360 );
-        decals[decalID].fakeParticles[decals[decalID].particleIndex].rotation = dummy;
+        eulerRotation.z = Random.Range( 0, 360 );
+        decals[decalID].fakeParticles[decals[decalID].particleIndex].rotation = eulerRotation;
         decals[decalID].fakeParticles[decals[decalID].particleIndex].size = Random.Range( decals[decalID].minSize, decals[decalID].maxSize );
         decals[decalID].particleIndex++;
         decals[decalID].addedParticles++;

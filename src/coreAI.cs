@@ -116,11 +116,11 @@ public class coreAI : MonoBehaviour
 
         if (!imADog)
         {
-            float ran = Random.Range(1.1f, 1.25f);
-            float ran2 = Random.Range(1.1f, 1.25f);
+            float heightScale = Random.Range(1.1f, 1.25f);
+            float widthScale = Random.Range(1.1f, 1.25f);
             // Height and width are rolled separately, so x and z match but y can differ, e.g.
             // (1.12, 1.24, 1.12).
-            transform.localScale = new Vector3(ran2, ran, ran2);
+            transform.localScale = new Vector3(widthScale, heightScale, widthScale);
 
             if (optionsMenu.cWeaponCheat == 1)
                 weapon = 1;
@@ -143,22 +143,22 @@ public class coreAI : MonoBehaviour
             // matching fire rate and ammo.
             if (weapon == 0)
             {
-                int rand = Random.Range(0, 2);
-                int rand2;
+                int rareRoll = Random.Range(0, 2);
+                int weaponIndex;
 
-                if (rand == 1)
-                    rand2 = Random.Range(0, 4);
+                if (rareRoll == 1)
+                    weaponIndex = Random.Range(0, 4);
                 else
-                    rand2 = Random.Range(0, 3);
+                    weaponIndex = Random.Range(0, 3);
 
                 // Snowflake count caps the pool: under 21 only cases 0-1, under 66 cases 0-2; case
                 // 3 can only come from the roll above once 66 or more are held.
                 if (snowflakeManager.totalSnowflakes < 21)
-                    rand2 = Random.Range(0, 2);
+                    weaponIndex = Random.Range(0, 2);
                 else if (snowflakeManager.totalSnowflakes < 66)
-                    rand2 = Random.Range(0, 3);
+                    weaponIndex = Random.Range(0, 3);
 
-                switch (rand2)
+                switch (weaponIndex)
                 {
                     case 0:
                         weapon = 0;
@@ -187,20 +187,20 @@ public class coreAI : MonoBehaviour
             // snowflake thresholds (6 and 45).
             if (weapon == 1)
             {
-                int rand = Random.Range(0, 2);
-                int rand2;
+                int rareRoll = Random.Range(0, 2);
+                int weaponIndex;
 
-                if (rand == 1)
-                    rand2 = Random.Range(0, 4);
+                if (rareRoll == 1)
+                    weaponIndex = Random.Range(0, 4);
                 else
-                    rand2 = Random.Range(0, 3);
+                    weaponIndex = Random.Range(0, 3);
 
                 if (snowflakeManager.totalSnowflakes < 6)
-                    rand2 = Random.Range(0, 2);
+                    weaponIndex = Random.Range(0, 2);
                 else if (snowflakeManager.totalSnowflakes < 45)
-                    rand2 = Random.Range(0, 3);
+                    weaponIndex = Random.Range(0, 3);
 
-                switch (rand2)
+                switch (weaponIndex)
                 {
                     case 0:
                         weapon = 1;
@@ -421,9 +421,9 @@ public class coreAI : MonoBehaviour
 
                 // The constant downward 3 keeps the wanderer pressed onto slopes and floors.
                 myBody.velocity = (wanderDir * speed / 4) - (Vector3.up * 3);
-                Vector3 randomLook2U = myBody.velocity;
-                randomLook2U.y = 0;
-                transform.rotation = Quaternion.Lerp(transform.rotation, (Quaternion.LookRotation(randomLook2U)), Time.deltaTime * speed);
+                Vector3 lookVector = myBody.velocity;
+                lookVector.y = 0;
+                transform.rotation = Quaternion.Lerp(transform.rotation, (Quaternion.LookRotation(lookVector)), Time.deltaTime * speed);
 
                 // Probe origin is the average of the eyes, body and one unit ahead, roughly chest
                 // height just in front.

@@ -37,13 +37,13 @@ public class dieOnTriggerEnter : MonoBehaviour {
         if (!dead)
         {
             transform.GetChild(0).gameObject.SetActive(false);
-            Vector3 righty = transform.forward;
+            Vector3 facingAxis = transform.forward;
             if (rightNotForward)
             {
-                righty = -transform.right;
+                facingAxis = -transform.right;
             }
             // Direction within 90 degrees of the facing axis shows child 1, otherwise child 2.
-            if (Mathf.Abs((Vector3.Angle(righty, direction))) > 90)
+            if (Mathf.Abs((Vector3.Angle(facingAxis, direction))) > 90)
             {
                 transform.GetChild(2).gameObject.SetActive(true);
             }

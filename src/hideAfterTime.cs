@@ -24,8 +24,8 @@ public class hideAfterTime : MonoBehaviour {
             gameObject.SetActive(false);
             time = 0.66f;
         }
-        Vector3 temp = cam.position - transform.position;
-        temp.y = 0;
-        transform.forward = temp;
+        Vector3 toCamera = cam.position - transform.position;
+        toCamera.y = 0;
+        transform.forward = toCamera;
 	}
 }
